@@ -1,0 +1,62 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace WSocke2
+{
+    public  class WThread
+    {
+        private   List<Thread> ListWorkThread { get; set; }
+        private  ConcurrentQueue<WorkThreadFun> QueueWork { get; set; }
+        
+        private bool workfla { get; set; }
+        public WThread(int threadsum = 3)
+        {
+
+            ListWorkThread = new List<Thread>();
+            for (var i = 0; i < threadsum; i++)
+                ListWorkThread.Add(new Thread(Work));
+            workfla = false;
+
+            QueueWork = new ConcurrentQueue<WorkThreadFun>();
+        }
+
+        public  void Work()
+        {
+            while (true)
+            {
+                if (workfla&& QueueWork.Count==0) return;
+                WorkThreadFun ms;
+                if (QueueWork.TryDequeue(out ms))
+                {
+                    ms.workcall(ms.Sc, ms.Mh, ms.Buffer);
+                }
+                else
+                {
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        public  void Start()
+        {
+            foreach (var ksWorkThread in ListWorkThread)
+            {
+                ksWorkThread.Start();
+            }
+        }
+        public  void AddWork( WorkThreadFun ac)
+        {
+            
+            QueueWork.Enqueue(ac);
+           
+        }
+
+        public  void Stop()
+        {
+            workfla = true;
+            Thread.Sleep(100);
+        }
+        
+    }
+}
