@@ -49,7 +49,7 @@ namespace VallaVan
             MessageHeader header = new MessageHeader();
             // The message id is the enum value's hash code; client and server must agree on these
             // values.
-            header.MessageId = MessageFlg.QueryData.GetHashCode();
+            header.MessageId = MessageFlg.Seach.GetHashCode();
             header.BodyLength = pbyte.Length;
             _Client.SendBuffer(header, pbyte);
             var d = _Client.RecevieData();
@@ -70,7 +70,7 @@ namespace VallaVan
             }
             var pbyte = _Cov.CParamSpByte(paramSp);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.QueryProc.GetHashCode();
+            header.MessageId = MessageFlg.SearchProduce.GetHashCode();
             header.BodyLength = pbyte.Length;
             _Client.SendBuffer(header, pbyte);
             var d = _Client.RecevieData();
@@ -102,7 +102,7 @@ namespace VallaVan
             var datebyte = _Cov.CDicListDyByte(rows, false);
 
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.UpData.GetHashCode();
+            header.MessageId = MessageFlg.Changes.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
 
@@ -163,7 +163,7 @@ namespace VallaVan
             paramSp.Name("checkorderitem").Parameter("codeid",codeid);
             var datebyte= _Cov.CParamSpByte(paramSp);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             // The reply is read and discarded only to keep the socket's request/reply sequence
@@ -192,7 +192,7 @@ namespace VallaVan
 
             var pbyte = _Cov.CParamLSpByte(paramSps);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.LExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produces.GetHashCode();
             header.BodyLength = pbyte.Length;
             _Client.SendBuffer(header, pbyte);
             var d2 = _Client.RecevieData();
@@ -220,7 +220,7 @@ namespace VallaVan
             ParamDelete depending = new ParamDelete().From("wh_now_order");
             var dbyte = _Cov.CParamDeleteByte(depending);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.DeleteData.GetHashCode();
+            header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
             // No reply is read after the delete; the next read takes the insert reply, so this
             // depends on how the server answers deletes.
@@ -233,7 +233,7 @@ namespace VallaVan
                 paramInsert.Add(param);
             }
             var ibyte = _Cov.CListParamInsertByte(paramInsert);
-            header.MessageId = MessageFlg.InsertData.GetHashCode();
+            header.MessageId = MessageFlg.Additem.GetHashCode();
             header.BodyLength = ibyte.Length;
             _Client.SendBuffer(header, ibyte);
             var d2 = _Client.RecevieData();
@@ -247,7 +247,7 @@ namespace VallaVan
             // row's value is sent.
             paramSp.Name("whorderupdate").Parameter("codeid", rows[0]["codeid"]);
             var datebyte = _Cov.CParamSpByte(paramSp);
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();
@@ -264,7 +264,7 @@ namespace VallaVan
             ParamDelete depending = new ParamDelete().From("wh_now_order");
             var dbyte = _Cov.CParamDeleteByte(depending);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.DeleteData.GetHashCode();
+            header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
             _Client.SendBuffer(header, dbyte);
 
@@ -276,7 +276,7 @@ namespace VallaVan
                 paramInsert.Add(param);
             }
             var ibyte = _Cov.CListParamInsertByte(paramInsert);
-            header.MessageId = MessageFlg.InsertData.GetHashCode();
+            header.MessageId = MessageFlg.Additem.GetHashCode();
             header.BodyLength = ibyte.Length;
             _Client.SendBuffer(header, ibyte);
             var d2 = _Client.RecevieData();
@@ -287,7 +287,7 @@ namespace VallaVan
             // been sent.
             paramSp.Name("whorderupdatev1").Parameter("codeid", rows[0]["codeid"]);
             var datebyte = _Cov.CParamSpByte(paramSp);
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();
@@ -303,7 +303,7 @@ namespace VallaVan
             ParamQuery paramQuery= ParamQuery.Instance().From("wh_now_order");
             var pbyte = _Cov.CParamQueryByte(paramQuery);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.QueryData.GetHashCode();
+            header.MessageId = MessageFlg.Seach.GetHashCode();
             header.BodyLength = pbyte.Length;
             _Client.SendBuffer(header, pbyte);
             var d = _Client.RecevieData();
@@ -316,7 +316,7 @@ namespace VallaVan
             ParamSp paramSp = new ParamSp();
             paramSp.Name("whorderupdatesave").Parameter("codeid", codeid);
             var datebyte = _Cov.CParamSpByte(paramSp);
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();
@@ -331,7 +331,7 @@ namespace VallaVan
             ParamDelete godepend = new ParamDelete().From("wh_now_material");
             var gbyte = _Cov.CParamDeleteByte(godepend);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.DeleteData.GetHashCode();
+            header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = gbyte.Length;
             _Client.SendBuffer(header, gbyte);
 
@@ -345,7 +345,7 @@ namespace VallaVan
             }
             var pbyte = _Cov.CListParamInsertByte(paramInserts);
 
-            header.MessageId = MessageFlg.InsertData.GetHashCode();
+            header.MessageId = MessageFlg.Additem.GetHashCode();
             header.BodyLength = pbyte.Length;
             _Client.SendBuffer(header, pbyte);
             var d2 = _Client.RecevieData();
@@ -355,7 +355,7 @@ namespace VallaVan
             // The procedure takes an integer flag, so the bool is converted to 1 or 0 here.
             paramSp.Name("extendmaterial").Parameter("merge", merge==false?0:1);
             var datebyte = _Cov.CParamSpByte(paramSp);
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();
@@ -371,7 +371,7 @@ namespace VallaVan
             ParamSp paramSp = new ParamSp().Name("delbom").Parameter("autoid", row["autoid"]);
             var datebyte = _Cov.CParamSpByte(paramSp);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();
@@ -388,7 +388,7 @@ namespace VallaVan
             ParamDelete depending = new ParamDelete().From("bom_now");
             var dbyte = _Cov.CParamDeleteByte(depending);
             MessageHeader header = new MessageHeader();
-            header.MessageId = MessageFlg.DeleteData.GetHashCode();
+            header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
             _Client.SendBuffer(header, dbyte);
 
@@ -398,7 +398,7 @@ namespace VallaVan
                 paramInsert.Add(row.GetInsert(d));
             }
             var ibyte = _Cov.CListParamInsertByte(paramInsert);
-            header.MessageId = MessageFlg.InsertData.GetHashCode();
+            header.MessageId = MessageFlg.Additem.GetHashCode();
             header.BodyLength = ibyte.Length;
             _Client.SendBuffer(header, ibyte);
             _Client.RecevieData();
@@ -406,7 +406,7 @@ namespace VallaVan
             //生成成品表
             ParamSp paramSp = new ParamSp().Name("generatebom").Parameter("id",1);
             var datebyte = _Cov.CParamSpByte(paramSp);
-            header.MessageId = MessageFlg.ExecuteProc.GetHashCode();
+            header.MessageId = MessageFlg.Produce.GetHashCode();
             header.BodyLength = datebyte.Length;
             _Client.SendBuffer(header, datebyte);
             _Client.RecevieData();

@@ -2,7 +2,6 @@ using DataSql;
 using WSocke2;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using WHControls;
 using DataHelp_DB = VallaVan.DataHelp;
 namespace VallaVan
 {

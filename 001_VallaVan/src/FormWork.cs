@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using WSocke2;
-using WHControls;
 using DataSql;
 using WHTable;
 using DataHelp_DB = VallaVan.DataHelp;
@@ -42,6 +41,7 @@ namespace VallaVan
             // One socket is shared by every child window and query form; all are handed this same
             // instance.
             Client = new ClientSocket();
+            Client.MsCallBack = Console.WriteLine;
             // Closing this form closes the shared socket, so no child window can talk to the
             // server afterwards.
             FormClosing += FormClose;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using WHControls;
 using DataSql;
 using WSocke2;
 using DataHelp_DB = VallaVan.DataHelp;

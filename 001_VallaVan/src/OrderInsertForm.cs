@@ -102,6 +102,7 @@ namespace VallaVan
             _CPosion.GetControlPropetry(row, 2).SetWidth(95);
             _CPosion.AddRowItem(row, new ControlPropetry(ButAddOrder, "订单新增"));
             _CPosion.AddRowItem(row, new ControlPropetry(ButUpOrder, "订单变更"));
+            _CPosion.AddRowItem(row, new ControlPropetry(ButBackOrder, "返回"));
 
             row = _CPosion.AddRow();
             _CPosion.AddRowItem(row, new ControlPropetry(_label_queryitem, "查询项目"));
@@ -186,6 +187,8 @@ namespace VallaVan
             ButAddOrder.Click += AddOrderClick;
             //订单变更
             ButUpOrder.Click += UpdateOrderClick;
+            //返回
+            ButBackOrder.Click += ButBackClick;
             // The box is filled only through CallBackSetTextBoxValue, which also sets Tag; typing
             // is blocked so Text and Tag cannot disagree.
             textboxcodeid.ReadOnly = true;

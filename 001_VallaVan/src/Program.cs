@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using WSocke2;
-using WSocke2.Mondes;
 using DataSql;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WHControls;
 using System.Windows.Forms;
 using DataHelp_DB = VallaVan.DataHelp;
 using DataSql;
@@ -14,10 +13,7 @@ namespace VallaVan
     /// </summary>
     public class QueryBom : QueryData
     {
-        /// <summary>
-        /// The key spelled "spces" must match the view's field name as it stands.
-        /// </summary>
-        private Dictionary<string, string> columns = new Dictionary<string, string>(){ { "autoid", "autoid" },{ "parentid", "parentid" }, { "vsion", "版本" }, { "goodsid", "goodsid" }, { "code", "货品编码" }, { "name", "货品名称" }, { "spces", "货品规格" }  };
+        private Dictionary<string, string> columns = new Dictionary<string, string>(){ { "autoid", "autoid" },{ "parentid", "parentid" }, { "vsion", "版本" }, { "goodsid", "goodsid" }, { "code", "货品编码" }, { "name", "货品名称" }, { "specs", "货品规格" }  };
         public QueryBom(Form f, InterFaceClientSocket client)
         {
             InterFaceDataHelp db = new DataHelp(client, new view_bom_parent());
@@ -83,7 +79,7 @@ namespace VallaVan
     public class QueryGoods : QueryData
     {
 
-        private Dictionary<string, string> columns = new Dictionary<string, string>(){ { "goodsid", "goodsid" },{ "code", "货品编码" }, { "name", "货品名称" },{ "spces", "货品规格" } , { "ename", "图号" } };
+        private Dictionary<string, string> columns = new Dictionary<string, string>(){ { "goodsid", "goodsid" },{ "code", "货品编码" }, { "name", "货品名称" },{ "specs", "货品规格" } , { "enname", "图号" } };
         public QueryGoods(Form f, InterFaceClientSocket client)
         {
             InterFaceDataHelp db = new DataHelp(client, new l_goods());

@@ -1,5 +1,4 @@
 using DataSql;
-using Data;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;

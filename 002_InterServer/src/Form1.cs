@@ -21,7 +21,7 @@ namespace InterServer
 
         public void Init()
         {
-            serverstop  = SocketStatu.stop;
+            serverstop  = SocketStatu.ServerNonRun;
             this.StartPosition=FormStartPosition.CenterScreen;
             this.textBoxPort.Text = "8899";
             _ServerScoke = new Server(CallMessage, CallWork);
@@ -45,17 +45,17 @@ namespace InterServer
         public void ButtonStartClick(object sender, EventArgs e)
         {
             _ServerScoke.Start(int.Parse(this.textBoxPort.Text));
-            serverstop = SocketStatu.run;
+            serverstop = SocketStatu.ServerAlreadRun;
         }
         public void ButtonStopClick(object sender, EventArgs e)
         {
             _ServerScoke.CloseServer();
             CallMessage("服务停止！");
-            serverstop = SocketStatu.none;
+            serverstop = SocketStatu.ServerClose;
         }
         public void FormClosingClick(object sender ,FormClosingEventArgs e)
         {
-            if (serverstop == SocketStatu.run)
+            if (serverstop == SocketStatu.ServerAlreadRun)
             {
                MessageBox.Show("请先停止服务");
                 e.Cancel = true;
@@ -85,37 +85,37 @@ namespace InterServer
             _databrige.SetServiceClient(sc);
             switch (mh.MessageId)
             {
-                case (int)MessageFlg.srarch:
+                case (int)MessageFlg.Seach:
                     _databrige.ExecSeach(buffer);
                     break;
-                case (int)MessageFlg.sarchok:
+                case (int)MessageFlg.SearchProduce:
                     _databrige.ExecSearchProduce(buffer);
                     break;
-                case (int)MessageFlg.upDate:
+                case (int)MessageFlg.Update:
                     _databrige.ExecUpudate(buffer, true);
                     break;
-                case (int)MessageFlg.addInert:
+                case (int)MessageFlg.Additem:
                     _databrige.ExecAdditem(buffer);
                     break;
-                case (int)MessageFlg.addDelete:
+                case (int)MessageFlg.Delitem:
                     _databrige.ExecDelitem(buffer);
                     break;
-                case (int)MessageFlg.sProduce:
+                case (int)MessageFlg.Produce:
                     _databrige.ExecProduce(buffer);
                     break;
-                case (int)MessageFlg.Sproduces:
+                case (int)MessageFlg.Produces:
                     _databrige.ExecProduces(buffer);
                     break;
-                case (int)MessageFlg.Savechanges:
+                case (int)MessageFlg.Changes:
                     _databrige.SaveChanges(buffer);
                     break;
-                case (int)MessageFlg.extend:
+                case (int)MessageFlg.extendmaterial:
                     _databrige.ExtendMaterial(buffer);
                     break;
-                case (int)MessageFlg.upBom:
+                case (int)MessageFlg.upbom:
                     _databrige.UpBom(buffer, mh.Checksum);
                     break;
-                case (int)MessageFlg.logOut:
+                case (int)MessageFlg.closeflg:
                     _ServerScoke.CloseClient(sc);
                     return;
                 default:
