@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using InterServer;
@@ -44,6 +47,33 @@ namespace Tests
             var c = new ClientSocket { MsCallBack = ms => { } };
             Assert.True(c.Connection("127.0.0.1", port));
             return c;
+        }
+
+        /// <summary>One request as a client sends it; the reply as it reads it.</summary>
+        public static byte[] Request(ClientSocket c, MessageFlg id, object body, int checksum = 0)
+        {
+            var b = body as byte[] ?? Bytes(body);
+            c.SendBuffer(new MessageHeader { MessageId = (int)id, BodyLength = b.Length, Checksum = checksum }, b);
+            return id == MessageFlg.Delitem ? null : c.RecevieData();
+        }
+
+        public static byte[] Bytes(object o)
+        {
+            var ms = new MemoryStream();
+            new BinaryFormatter().Serialize(ms, o);
+            return ms.ToArray();
+        }
+
+        public static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (f != null) return (T)f.GetValue(o);
+                var p = t.GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (p != null) return (T)p.GetValue(o);
+            }
+            throw new MissingMemberException(name);
         }
 
         public static List<string> Messages(Form1 f)

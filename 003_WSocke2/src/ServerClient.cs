@@ -14,6 +14,8 @@ namespace WSocke2
         private Action<string> MsCallBack { get; set; }
         private Action<ServerClient,MessageHeader, byte[] > ProcessReceiveCallBack { get; set; }
         byte[] buffer = new byte[8192];
+        //已收到的下一条消息的字节数
+        int pending;
 
 
         public ServerClient(Socket socket, Action<string> mscallback, Action<ServerClient,MessageHeader,byte[]> procallback)
@@ -43,7 +45,7 @@ namespace WSocke2
         public  void ReceiveAsync()
         {
             ConnStatu = SocketStatu.AlreadRecevieAsync;
-            if (!_serverclient.ReceiveAsync(RecevieSocket))
+            if (pending > 0 || !_serverclient.ReceiveAsync(RecevieSocket))
             {
                 ProcessReceive();
             }
@@ -71,6 +73,8 @@ namespace WSocke2
             int headsize = 14;
             int headlenth = size - headsize;
             byte[] tempb = new byte[size];
+            int received = pending > 0 ? pending : RecevieSocket.BytesTransferred;
+            pending = 0;
             Array.Copy(RecevieSocket.Buffer, tempb, size);
             //消息头
             var header = NetworkMessage.Deserialize(tempb);
@@ -86,6 +90,12 @@ namespace WSocke2
             {
                 bufferR = new byte[bodylength];
                 Array.Copy(tempb, headsize, bufferR, 0, bodylength);
+                //保留同一次接收到的下一条消息
+                if (received > headsize + bodylength)
+                {
+                    pending = received - headsize - bodylength;
+                    Array.Copy(tempb, headsize + bodylength, buffer, 0, pending);
+                }
             }
             else
             {
