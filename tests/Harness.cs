@@ -40,7 +40,7 @@ namespace Tests
 
     public static class Harness
     {
-        const string Cs = "Host=127.0.0.1;Port=5432;Username=postgres;Database=sd";
+        static readonly string Cs = System.Configuration.ConfigurationManager.ConnectionStrings["sd"].ConnectionString;
 
         public static ClientSocket Connect(int port = ServerFixture.Port)
         {
