@@ -114,50 +114,12 @@ create table wh_order (
 );
 
 -- The new version of an order, staged by the client for comparison.
-create table wh_now_order (
-    autoid serial primary key,
-    codeid integer default 0,
-    contract text,
-    "group" text,
-    material text,
-    shorttext text,
-    componentno text,
-    componenttext text,
-    childper numeric default 0,
-    execqty numeric default 0,
-    boxnumber text,
-    notes text,
-    vsion text,
-    isextend integer default 0,
-    ischange integer default 0,
-    remark text,
-    remark1 text,
-    remark2 text,
-    createtime timestamp default now()
-);
+create table wh_now_order (like wh_order including defaults including indexes);
 
 -- Change records: the lines of an order as they stood, numbered by orderitems.
 create table wh_node_order (
-    autoid serial primary key,
     orderitems integer default 0,
-    codeid integer default 0,
-    contract text,
-    "group" text,
-    material text,
-    shorttext text,
-    componentno text,
-    componenttext text,
-    childper numeric default 0,
-    execqty numeric default 0,
-    boxnumber text,
-    notes text,
-    vsion text,
-    isextend integer default 0,
-    ischange integer default 0,
-    remark text,
-    remark1 text,
-    remark2 text,
-    createtime timestamp default now()
+    like wh_order including defaults including indexes
 );
 
 create view v_wh_order as
