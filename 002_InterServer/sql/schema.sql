@@ -41,26 +41,8 @@ create table bom (
 );
 
 -- A new BOM staged by the client: the row with parentid 999 is the head.
-create table bom_now (
-    parentid integer default 0,
-    item integer default 0,
-    goodsid integer default 0,
-    vsion text,
-    makecode text,
-    qty numeric default 0,
-    nqty numeric default 0,
-    dqty numeric default 0,
-    price numeric default 0,
-    materialprice numeric default 0,
-    costprice numeric default 0,
-    remark1 text,
-    remark2 text,
-    remark3 text,
-    remark4 text,
-    remark5 text,
-    remark6 text,
-    createtime timestamp default now()
-);
+create table bom_now (like bom including defaults);
+alter table bom_now drop column autoid;
 
 create view view_bom_parent as
 select b.autoid, b.parentid, b.vsion, b.goodsid, g.code, g.name, g.specs,
