@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using InterServer;
 using Npgsql;
+using VallaVan;
 using WSocke2;
 using Xunit;
 
@@ -74,6 +75,12 @@ namespace Tests
                 if (p != null) return (T)p.GetValue(o);
             }
             throw new MissingMemberException(name);
+        }
+
+        /// <summary>One search condition, as a window's query boxes give it.</summary>
+        public static List<InterFaceQueryData> Where(string name, string condition, string value)
+        {
+            return new List<InterFaceQueryData> { new QueryDataRow { QueryName = name, QueryCondition = condition, Queryvalue = value } };
         }
 
         public static List<string> Messages(Form1 f)

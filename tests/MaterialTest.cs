@@ -25,7 +25,7 @@ namespace Tests
 
         static List<Dictionary<string, object>> Lines(DataHelp db, string code)
         {
-            return db.QueryData(new List<InterFaceQueryData> { new QueryDataRow { QueryName = "code", QueryCondition = "like", Queryvalue = code } });
+            return db.QueryData(Harness.Where("code", "like", code));
         }
 
         [Fact]

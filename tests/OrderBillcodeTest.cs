@@ -8,11 +8,6 @@ namespace Tests
     [Collection("server")]
     public class OrderBillcodeTest
     {
-        static List<InterFaceQueryData> Where(string name, string condition, string value)
-        {
-            return new List<InterFaceQueryData> { new QueryDataRow { QueryName = name, QueryCondition = condition, Queryvalue = value } };
-        }
-
         [Fact]
         public void QueriesAddsEditsAndDeletesOrderNumbers()
         {
@@ -26,9 +21,9 @@ namespace Tests
             Assert.Equal("保存成功", db.SaveChanges(grid.GetChangeRows()));
             grid.ClearGridData();
 
-            grid.SetRows(db.QueryData(Where("billcode", "like", "SO-")));
+            grid.SetRows(db.QueryData(Harness.Where("billcode", "like", "SO-")));
             Assert.Equal(2, grid.GetRows().Count);
-            Assert.Single(db.QueryData(Where("ordername", "equals", "third")));
+            Assert.Single(db.QueryData(Harness.Where("ordername", "equals", "third")));
 
             grid.Grid.Rows[0].Cells["ordername"].Value = "changed";
             grid.Grid.Rows[1].Cells["CheckBoxColumn"].Value = true;

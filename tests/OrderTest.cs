@@ -15,11 +15,6 @@ namespace Tests
     [Collection("server")]
     public class OrderTest
     {
-        static QueryDataRow Q(string name, string condition, string value)
-        {
-            return new QueryDataRow { QueryName = name, QueryCondition = condition, Queryvalue = value };
-        }
-
         static Dictionary<string, object> Line(string contract, string componentno, object childper)
         {
             return new Dictionary<string, object> { { "contract", contract }, { "componentno", componentno }, { "childper", childper }, { "codeid", "1" } };
@@ -119,7 +114,7 @@ namespace Tests
             Harness.Sql("insert into wh_ordercode (billcode) values ('SO-3')");
             var grid = oi.Table._WHGrid;
             grid.SetRows(new List<Dictionary<string, object>> { Line("C1", "D1", "5"), Line("C1", "D2", 0) });
-            Assert.Empty(db.QueryData(new List<InterFaceQueryData> { Q("codeid", "equals", "3") }));
+            Assert.Empty(db.QueryData(Harness.Where("codeid", "equals", "3")));
             var changes = grid.GetChangeRows();
             changes["ins"] = grid.GetRows();
             foreach (var row in changes["ins"]) row["codeid"] = "3";
@@ -129,7 +124,7 @@ namespace Tests
 
             Assert.Equal(2, Harness.One("select itemcount from wh_ordercode where autoid = 3"));
             Assert.Equal(2L, Harness.One("select count(*) from wh_node_order where codeid = 3 and orderitems = 1"));
-            Assert.NotEmpty(db.QueryData(new List<InterFaceQueryData> { Q("codeid", "equals", "3") }));
+            Assert.NotEmpty(db.QueryData(Harness.Where("codeid", "equals", "3")));
             c.CloseClient();
         }
 
@@ -141,8 +136,7 @@ namespace Tests
             var change = new OrderDataChange(new Form());
             change.Table._WHGrid.SetRows(db.GetCData());
             var staged = change.Table._WHGrid.GetRows();
-            Assert.Equal(new object[] { "DRW-1", "D2", "D9" }, staged.Where(r => (int)r["ischange"] == 0).Select(r => r["componentno"]).Concat(
-                staged.Where(r => (int)r["ischange"] == 1).Select(r => r["componentno"]).OrderBy(x => x)));
+            Assert.Equal(new object[] { 0, 1, 1 }, new[] { "DRW-1", "D2", "D9" }.Select(k => staged.Single(r => k.Equals(r["componentno"]))["ischange"]));
 
             db.UpdateOrderData(1);
             var lines = Harness.Sql("select componentno, childper, ischange from wh_order where codeid = 1 order by autoid");
@@ -168,7 +162,7 @@ namespace Tests
             var (c, oi, db) = Open();
             Harness.Sql("update wh_order set isextend = 1 where componentno = 'D2'");
             var grid = oi.Table._WHGrid;
-            oi.Table.SetGridRows(db.QueryData(new List<InterFaceQueryData> { Q("codeid", "equals", "1") }));
+            oi.Table.SetGridRows(db.QueryData(Harness.Where("codeid", "equals", "1")));
             grid.SelectAll();
             Assert.Equal(3, grid.GetSelectRows().Count);
             grid.SelectAll();
@@ -191,7 +185,7 @@ namespace Tests
         {
             var (c, _, db) = Open();
             Bom();
-            var rows = db.QueryData(new List<InterFaceQueryData> { Q("componentno", "equals", "DRW-1") });
+            var rows = db.QueryData(Harness.Where("componentno", "equals", "DRW-1"));
             Assert.Equal("success", db.ExtendOrder(rows));
             var material = Harness.Sql("select orderbillcode, ordercontract, ordercode, orderenname, code, name, orderqty from wh_material order by code");
             Assert.Equal(new object[] { "SO-1", "C1", "P1", "DRW-1", "M1", "plate", 30m }, material[0].Values);
@@ -205,7 +199,7 @@ namespace Tests
         {
             var (c, _, db) = Open();
             Bom();
-            var rows = db.QueryData(new List<InterFaceQueryData> { Q("codeid", "equals", "1") });
+            var rows = db.QueryData(Harness.Where("codeid", "equals", "1"));
             db.ExtendOrder(rows);
             db.ExtendOrder(rows);
             Assert.Equal(2L, Harness.One("select count(*) from wh_material"));
@@ -226,9 +220,9 @@ namespace Tests
         [Fact]
         public void DrawingNumberShowsItsBomTree()
         {
-            var (c, oi, _) = Open();
+            var (c, oi, db) = Open();
             Bom();
-            oi.Table.SetGridRows(new DataHelp(c, new wh_order(), new v_wh_order()).QueryData(new List<InterFaceQueryData> { Q("componentno", "equals", "DRW-1") }));
+            oi.Table.SetGridRows(db.QueryData(Harness.Where("componentno", "equals", "DRW-1")));
             Assert.True(oi.Table.QueryForm["tree"].LoadTreeData(oi.Table._WHGrid.GetRow(0)));
             var tree = Harness.Field<TreeView>(Harness.Field<BaseTreeForm>(oi.Table.QueryForm["tree"], "Table"), "_tree");
             var root = Assert.Single(tree.Nodes.Cast<TreeNode>());
@@ -245,7 +239,7 @@ namespace Tests
             db.QueryData("addordernodes", new Dictionary<string, object> { { "codeid", 1 } });
             Harness.Sql("delete from wh_order where componentno <> 'DRW-1'");
             db.QueryData("addordernodes", new Dictionary<string, object> { { "codeid", 1 } });
-            oi.Table.SetGridRows(db.QueryData(new List<InterFaceQueryData> { Q("codeid", "equals", "1") }));
+            oi.Table.SetGridRows(db.QueryData(Harness.Where("codeid", "equals", "1")));
 
             oi.Table.ButBackClick(null, null);
             var lookup = (QueryData)oi.Table.QueryForm["ordernode"];
