@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using DataSql;
 using VallaVan;
@@ -13,6 +15,12 @@ namespace Tests
     public class HandlerTest
     {
         readonly Conventor conv = new Conventor();
+        readonly ServerFixture server;
+
+        public HandlerTest(ServerFixture server)
+        {
+            this.server = server;
+        }
 
         static List<Dictionary<string, object>> Rows(params Dictionary<string, object>[] rows)
         {
@@ -57,6 +65,20 @@ namespace Tests
             var reply = conv.CByteToListstring(Harness.Request(c, MessageFlg.Additem, conv.CListParamInsertByte(bad)));
             Assert.Contains("billcode", Assert.Single(reply));
             Assert.Equal(2L, Harness.One("select count(*) from wh_ordercode"));
+            c.CloseClient();
+        }
+
+        [Fact]
+        public void AClientThatDropsIsDisconnectedAndOthersAreStillServed()
+        {
+            var q = conv.CParamQueryByte(ParamQuery.Instance().From("l_goods"));
+            var dropped = Harness.Connect();
+            Harness.Request(dropped, MessageFlg.Seach, q);
+            int gone = Harness.Messages(server.Form).Count(m => m.EndsWith(" 断开连接"));
+            Harness.Field<Socket>(dropped, "_client").Close();
+            Harness.WaitFor(() => Harness.Messages(server.Form).Count(m => m.EndsWith(" 断开连接")) > gone);
+            var c = Harness.Connect();
+            Assert.NotNull(conv.CBytesListDynamic(Harness.Request(c, MessageFlg.Seach, q)));
             c.CloseClient();
         }
 

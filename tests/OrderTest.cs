@@ -91,6 +91,18 @@ namespace Tests
             {
                 Assert.Equal(OfficeOpenXml.Style.ExcelFillStyle.Solid, p.Workbook.Worksheets[1].Cells[3, 1].Style.Fill.PatternType);
             }
+
+            File.Delete(path);
+            using (var p = new ExcelPackage(new FileInfo(path)))
+            {
+                p.Workbook.Worksheets.Add("empty");
+                p.Save();
+            }
+            // The reader's message box is closed as a user would close it.
+            var timer = new Timer { Interval = 100, Enabled = true };
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            Assert.Null(db.GetExeclOrderDatad(path, 8));
+            timer.Dispose();
         }
 
         [Fact]

@@ -127,7 +127,7 @@ namespace VallaVan
 
         /// <summary>
         /// Reads an order spreadsheet; errors come back as a single row holding an "error" key
-        /// rather than as an exception.
+        /// rather than as an exception, and a sheet the reader cannot read gives null.
         /// </summary>
         public List<Dictionary<string, object>> GetExeclOrderDatad(string filepath,int columnscount=0)
         {
@@ -136,6 +136,7 @@ namespace VallaVan
             {
                 FExcel fe = new FExcel(filepath);
                 var erow = fe.GetLRows(columnscount);
+                if (erow == null) return null;
                 //排除父子对列
                 var error=erow.CheckChildPer();
                 // A non-empty result from CheckChildPer stops the import so no rows are returned

@@ -201,7 +201,7 @@ namespace VallaVan
                 if (e.ColumnIndex == 7) //绑定数据
                 {
                     Dictionary<string, object> row = _WHGrid.GetRow(e.RowIndex);
-                    if (!row.ContainsKey("componentno") || row["componentno"] == null)
+                    if (!row.ContainsKey("componentno") || row["componentno"] == null || row["componentno"] == DBNull.Value)
                     {
                         Ms("图号不能为空");
                         return;
@@ -249,7 +249,7 @@ namespace VallaVan
                 return;
             }
             string msg = _WHDb.SaveChanges(changeRows);
-            Ms(msg == "success" ? "修改成功！" : msg);
+            Ms(msg == "保存成功" ? "修改成功！" : msg);
 
         }
 

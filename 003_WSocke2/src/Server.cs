@@ -85,6 +85,8 @@ namespace WSocke2
                 Accept.Stop();
             }
             if (WorkThread!=null)     WorkThread.Stop();
+            Accept = null;
+            ServerFlg = SocketStatu.ServerNonRun;
          
         }
         

@@ -72,7 +72,6 @@ namespace WSocke2
             listenstatus = SocketStatu.ServerClose;
             try
             {
-                _listenSocket.Shutdown(SocketShutdown.Both);
                 _listenSocket.Close();
                 _listenSocket.Dispose();
             }

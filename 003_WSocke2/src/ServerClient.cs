@@ -75,6 +75,12 @@ namespace WSocke2
             byte[] tempb = new byte[size];
             int received = pending > 0 ? pending : RecevieSocket.BytesTransferred;
             pending = 0;
+            //连接已断开：交给回调一个空消息
+            if (received == 0 || RecevieSocket.SocketError != SocketError.Success)
+            {
+                ProcessReceiveCallBack.Invoke(this, new MessageHeader(), new byte[0]);
+                return;
+            }
             Array.Copy(RecevieSocket.Buffer, tempb, size);
             //消息头
             var header = NetworkMessage.Deserialize(tempb);
