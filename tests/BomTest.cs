@@ -81,6 +81,10 @@ namespace Tests
             var db = new DataHelp(c, new bom(), new view_bom_parent());
             var head = new Dictionary<string, object> { { "autoid", "" }, { "parentid", 999 }, { "goodsid", "1" }, { "code", "P1" }, { "vsion", "B" } };
             var part = new Dictionary<string, object> { { "autoid", System.DBNull.Value }, { "parentid", System.DBNull.Value }, { "goodsid", 3 }, { "qty", "6" } };
+            part["qty"] = "six";
+            Assert.NotEqual("success", db.AddBom(new List<Dictionary<string, object>> { head, part }));
+            Assert.Equal(0L, Harness.One("select count(*) from bom where vsion = 'B'"));
+            part["qty"] = "6";
             Assert.Equal("success", db.AddBom(new List<Dictionary<string, object>> { head, part }));
             var rows = Harness.Sql("select autoid, parentid, goodsid, vsion, qty from bom where vsion = 'B' order by autoid");
             Assert.Equal(new object[] { 0, 1, "B" }, new[] { "parentid", "goodsid", "vsion" }.Select(k => rows[0][k]));

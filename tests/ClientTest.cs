@@ -1,6 +1,12 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using VallaVan;
+using WHTable;
 using WSocke2;
 using Xunit;
 
@@ -36,6 +42,55 @@ namespace Tests
         public void RefusedConnectionAnswersFalse()
         {
             Assert.False(Harness.Field<ClientSocket>(new FormWork(), "Client").Connection("127.0.0.1", 18897));
+        }
+
+        [Fact]
+        public void LoginAnswersOkAndANonNumericPortFailsLikeARefusedConnection()
+        {
+            LogForm login = null;
+            Harness.ClosingDialogs(new FormWork().login, d =>
+            {
+                if (d is LogForm l)
+                {
+                    login = l;
+                    l.textport.Text = "port";
+                    l.BtnOkClick(null, null);
+                }
+                else d.Close();
+            });
+            Assert.Equal(DialogResult.OK, login.DialogResult);
+        }
+
+        [Fact]
+        public void AReplyInPiecesIsReadWholeAndAClosedConnectionEndsEveryRead()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 18896);
+            listener.Start();
+            var c = Harness.Connect(18896);
+            var peer = listener.AcceptSocket();
+            var body = Enumerable.Range(0, 10000).Select(i => (byte)i).ToArray();
+            var reply = BitConverter.GetBytes(body.Length).Concat(body).ToArray();
+
+            var read = Task.Run(() => c.RecevieData());
+            peer.Send(reply, 0, 100, SocketFlags.None);
+            Thread.Sleep(100);
+            peer.Send(reply, 100, reply.Length - 100, SocketFlags.None);
+            Assert.True(read.Wait(5000));
+            Assert.Equal(body, read.Result);
+
+            read = Task.Run(() => c.RecevieData());
+            peer.Send(reply, 0, 9000, SocketFlags.None);
+            peer.Close();
+            listener.Stop();
+            Assert.True(read.Wait(5000));
+            Assert.Empty(read.Result);
+
+            int calls = 0;
+            c.ProcessReceiveCallBack = (s, e) => { if (Interlocked.Increment(ref calls) > 3) Thread.Sleep(Timeout.Infinite); };
+            Task.Run(() => c.ReceiveAsync(null));
+            Thread.Sleep(500);
+            Assert.Equal(1, calls);
+            Harness.Field<Socket>(c, "_client").Close();
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using DataSql;
 using VallaVan;
 using WSocke2;
@@ -80,6 +82,36 @@ namespace Tests
             var c = Harness.Connect();
             Assert.NotNull(conv.CBytesListDynamic(Harness.Request(c, MessageFlg.Seach, q)));
             c.CloseClient();
+        }
+
+        [Fact]
+        public void TwoClientsAtOnceEachGetTheirOwnRepliesAndARequestInPiecesIsReadWhole()
+        {
+            Harness.Clear();
+            Harness.Sql("insert into l_goods (code) values ('A'), ('B')");
+            var clients = new[] { "A", "B" }.Select(code => Task.Run(() =>
+            {
+                var c = Harness.Connect();
+                var q = conv.CParamQueryByte(new ParamQuery().From("l_goods").AndWhere("code", code, null));
+                for (int i = 0; i < 30; i++)
+                    Assert.Equal(code, Assert.Single(conv.CBytesListDynamic(Harness.Request(c, MessageFlg.Seach, q)))["code"]);
+                c.CloseClient();
+            })).ToArray();
+            Assert.True(Task.WaitAll(clients, 20000));
+
+            var one = Harness.Connect();
+            var body = conv.CParamQueryByte(new ParamQuery().From("l_goods").AndWhere("code", "B", null));
+            var request = NetworkMessage.Serialize(new MessageHeader { MessageId = (int)MessageFlg.Seach, BodyLength = body.Length }).Concat(body).ToArray();
+            var socket = Harness.Field<Socket>(one, "_client");
+            foreach (var piece in new[] { request.Take(6), request.Skip(6).Take(30), request.Skip(36) })
+            {
+                socket.Send(piece.ToArray());
+                Thread.Sleep(100);
+            }
+            var reply = Task.Run(() => one.RecevieData());
+            Assert.True(reply.Wait(5000));
+            Assert.Equal("B", Assert.Single(conv.CBytesListDynamic(reply.Result))["code"]);
+            one.CloseClient();
         }
 
         [Fact]

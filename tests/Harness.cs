@@ -93,6 +93,14 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs a window's action; each dialog it shows is answered, or closed as a user would close it.</summary>
+        public static void ClosingDialogs(Action action, Action<Form> answer = null)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(answer ?? (f => f.Close()));
+            try { action(); } finally { timer.Dispose(); }
+        }
+
         public static void WaitFor(Func<bool> ok)
         {
             for (int i = 0; i < 100 && !ok(); i++) Thread.Sleep(50);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using VallaVan;
 using Xunit;
@@ -13,7 +14,8 @@ namespace Tests
         {
             Harness.Clear();
             var client = Harness.Connect();
-            var grid = new OrderBillcode(new Form(), "单号录入", client).Table._WHGrid;
+            var form = (DetailDataForm)new OrderBillcode(new Form(), "单号录入", client).Table;
+            var grid = form._WHGrid;
             var db = new DataHelp(client, new wh_ordercode());
             grid.SetRow(new Dictionary<string, object> { { "billcode", "SO-1" }, { "ordername", "first" } });
             grid.SetRow(new Dictionary<string, object> { { "billcode", "SO-2" }, { "ordername", "second" } });
@@ -27,13 +29,22 @@ namespace Tests
 
             grid.Grid.Rows[0].Cells["ordername"].Value = "changed";
             grid.Grid.Rows[1].Cells["CheckBoxColumn"].Value = true;
+            grid.SetRow(new Dictionary<string, object> { { "billcode", "SO-9" } });
+            grid.SetRow(new Dictionary<string, object> { { "billcode", "SO-10" }, { "CheckBoxColumn", true } });
             grid.ActionDelRows();
-            Assert.Equal("保存成功", db.SaveChanges(grid.GetChangeRows()));
+            Assert.Single(grid.GetChangeRows()["del"]);
+
+            // A save that fails keeps the rows; saved again, each new row goes in once.
+            grid.Grid.Rows[0].Cells["createtime"].Value = "soon";
+            Harness.ClosingDialogs(form.SaveData);
+            Assert.Equal(2, grid.GetRows().Count);
+            grid.Grid.Rows[0].Cells["createtime"].Value = "2026-01-02";
+            Harness.ClosingDialogs(form.SaveData);
+            Assert.Empty(grid.GetRows());
 
             var rows = Harness.Sql("select billcode, ordername from wh_ordercode order by billcode");
-            Assert.Equal(2, rows.Count);
+            Assert.Equal(new object[] { "SO-1", "SO-9", "X-3" }, rows.Select(r => r["billcode"]));
             Assert.Equal("changed", rows[0]["ordername"]);
-            Assert.Equal("X-3", rows[1]["billcode"]);
             client.CloseClient();
         }
     }

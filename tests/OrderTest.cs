@@ -98,11 +98,7 @@ namespace Tests
                 p.Workbook.Worksheets.Add("empty");
                 p.Save();
             }
-            // The reader's message box is closed as a user would close it.
-            var timer = new Timer { Interval = 100, Enabled = true };
-            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
-            Assert.Null(db.GetExeclOrderDatad(path, 8));
-            timer.Dispose();
+            Harness.ClosingDialogs(() => Assert.Null(db.GetExeclOrderDatad(path, 8)));
         }
 
         [Fact]
@@ -124,16 +120,16 @@ namespace Tests
         {
             var (c, oi, db) = Open();
             Harness.Sql("insert into wh_ordercode (billcode) values ('SO-3')");
+            oi.Table.CallBackSetTextBoxValue(new Dictionary<string, object> { { "billcode", "SO-3" }, { "ordername", "" }, { "autoid", 3 } });
             var grid = oi.Table._WHGrid;
-            grid.SetRows(new List<Dictionary<string, object>> { Line("C1", "D1", "5"), Line("C1", "D2", 0) });
-            Assert.Empty(db.QueryData(Harness.Where("codeid", "equals", "3")));
-            var changes = grid.GetChangeRows();
-            changes["ins"] = grid.GetRows();
-            foreach (var row in changes["ins"]) row["codeid"] = "3";
-            Assert.Equal("保存成功", db.SaveChanges(changes));
-            db.CheckOrderItem("3");
-            db.QueryData("addordernodes", new Dictionary<string, object> { { "codeid", "3" } });
+            grid.SetRows(new List<Dictionary<string, object>> { Line("C1", "D1", "five"), Line("C1", "D2", 0) });
+            Harness.ClosingDialogs(() => oi.Table.AddOrderClick(null, null));
+            Assert.Equal(2, grid.GetRows().Count);
+            Assert.Equal(0L, Harness.One("select count(*) from wh_node_order"));
 
+            grid.Grid.Rows[0].Cells["childper"].Value = "5";
+            Harness.ClosingDialogs(() => oi.Table.AddOrderClick(null, null));
+            Assert.Empty(grid.GetRows());
             Assert.Equal(2, Harness.One("select itemcount from wh_ordercode where autoid = 3"));
             Assert.Equal(2L, Harness.One("select count(*) from wh_node_order where codeid = 3 and orderitems = 1"));
             Assert.NotEmpty(db.QueryData(Harness.Where("codeid", "equals", "3")));
@@ -144,6 +140,7 @@ namespace Tests
         public void OrderChangeStagesTheNewVersionAndItsSaveAppliesIt()
         {
             var (c, _, db) = Open();
+            Assert.Equal("数据为空无法比对", db.UpdateOrderNewData(new List<Dictionary<string, object>>()));
             db.UpdateOrderNewData(new List<Dictionary<string, object>> { Line("C1", "DRW-1", "10"), Line("C1", "D2", "7"), Line("C3", "D9", "1") });
             var change = new OrderDataChange(new Form());
             change.Table._WHGrid.SetRows(db.GetCData());
@@ -163,6 +160,9 @@ namespace Tests
         public void UpdateOrderStagesAndAppliesAtOnce()
         {
             var (c, _, db) = Open();
+            Assert.Equal("数据为空无法比对", db.UpdateOrder(new List<Dictionary<string, object>>()));
+            Assert.NotEqual("success", db.UpdateOrder(new List<Dictionary<string, object>> { Line("C2", "D3", "eight") }));
+            Assert.Equal(new object[] { 4m, 0 }, Harness.Sql("select childper, ischange from wh_order where componentno = 'D3'")[0].Values);
             Assert.Equal("success", db.UpdateOrder(new List<Dictionary<string, object>> { Line("C2", "D3", "8") }));
             Assert.Equal(new object[] { 8m, 1 }, Harness.Sql("select childper, ischange from wh_order where componentno = 'D3'")[0].Values);
             c.CloseClient();
@@ -186,6 +186,8 @@ namespace Tests
             Row("D2").Cells["CheckBoxColumn"].Value = true;
             grid.ActionDelRows();
             Assert.Equal("保存成功", db.SaveChanges(grid.GetChangeRows()));
+            var keyless = new List<Dictionary<string, object>> { new Dictionary<string, object> { { "notes", "every" } } };
+            db.SaveChanges(new Dictionary<string, List<Dictionary<string, object>>> { { "ins", new List<Dictionary<string, object>>() }, { "upd", keyless }, { "del", keyless } });
             var lines = Harness.Sql("select componentno, notes from wh_order where codeid = 1 order by autoid");
             Assert.Equal(new object[] { "D2", "D3" }, lines.Select(r => r["componentno"]));
             Assert.Equal("urgent", lines[1]["notes"]);

@@ -282,7 +282,9 @@ namespace VallaVan
                     lrows.Add(item);
                 }
 
-                Ms(_WHDb.AddBom(lrows)=="success"?"保存成功":"异常");
+                string msg = _WHDb.AddBom(lrows);
+                Ms(msg=="success"?"保存成功":"异常");
+                if (msg != "success") return;
             }
             else
             {
@@ -304,10 +306,12 @@ namespace VallaVan
 
                 }
 
-                Ms(_dbchild.SaveChanges(cld));
+                string msg = _dbchild.SaveChanges(cld);
+                Ms(msg);
+                if (msg != "保存成功") return;
             }
 
-            // The form is cleared after every save, whether it worked or not.
+            // The form is cleared after a save that worked; a failed one keeps it for another try.
             AddbomClick(null, null);
         }
 

@@ -214,10 +214,14 @@ namespace VallaVan
 
         /// <summary>
         /// Order of steps matters: clear the current-order table, insert the rows, then run the
-        /// update procedure for the first row's codeid.
+        /// update procedure for the first row's codeid. With no rows nothing is sent.
         /// </summary>
         public string UpdateOrder(List<Dictionary<string, object>> rows)
         {
+            if (rows.Count == 0)
+            {
+                return "数据为空无法比对";
+            }
             ParamDelete depending = new ParamDelete().From("wh_now_order");
             var dbyte = _Cov.CParamDeleteByte(depending);
             MessageHeader header = new MessageHeader();
@@ -238,14 +242,16 @@ namespace VallaVan
             header.BodyLength = ibyte.Length;
             _Client.SendBuffer(header, ibyte);
             var d2 = _Client.RecevieData();
-            // Insert errors are decoded but not returned; the method reports "success" whatever
-            // they contain.
+            // An insert error is returned, and the update procedure is not run.
             var errormsg = _Cov.CByteToListstring(d2);
+            if (errormsg[0] != "success")
+            {
+                return errormsg[0];
+            }
 
             //每次提交进行更新
             ParamSp paramSp = new ParamSp();
-            // rows must be non-empty and every row should share one codeid, since only the first
-            // row's value is sent.
+            // Every row should share one codeid, since only the first row's value is sent.
             paramSp.Name("whorderupdate").Parameter("codeid", rows[0]["codeid"]);
             var datebyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
@@ -261,7 +267,10 @@ namespace VallaVan
         /// </summary>
         public string UpdateOrderNewData(List<Dictionary<string, object>> rows)
         {
-         
+            if (rows.Count == 0)
+            {
+                return "数据为空无法比对";
+            }
             ParamDelete depending = new ParamDelete().From("wh_now_order");
             var dbyte = _Cov.CParamDeleteByte(depending);
             MessageHeader header = new MessageHeader();
@@ -282,10 +291,12 @@ namespace VallaVan
             _Client.SendBuffer(header, ibyte);
             var d2 = _Client.RecevieData();
             var errormsg = _Cov.CByteToListstring(d2);
+            if (errormsg[0] != "success")
+            {
+                return errormsg[0];
+            }
             //每次提交进行更新
             ParamSp paramSp = new ParamSp();
-            // Indexes rows[0], so an empty list throws after the delete and insert have already
-            // been sent.
             paramSp.Name("whorderupdatev1").Parameter("codeid", rows[0]["codeid"]);
             var datebyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
@@ -351,6 +362,10 @@ namespace VallaVan
             _Client.SendBuffer(header, pbyte);
             var d2 = _Client.RecevieData();
             var errormsg = _Cov.CByteToListstring(d2);
+            if (errormsg[0] != "success")
+            {
+                return errormsg[0];
+            }
             //每次提交进行更新
             ParamSp paramSp = new ParamSp();
             // The procedure takes an integer flag, so the bool is converted to 1 or 0 here.
@@ -402,7 +417,11 @@ namespace VallaVan
             header.MessageId = MessageFlg.Additem.GetHashCode();
             header.BodyLength = ibyte.Length;
             _Client.SendBuffer(header, ibyte);
-            _Client.RecevieData();
+            var errormsg = _Cov.CByteToListstring(_Client.RecevieData());
+            if (errormsg[0] != "success")
+            {
+                return errormsg[0];
+            }
 
             //生成成品表
             ParamSp paramSp = new ParamSp().Name("generatebom").Parameter("id",1);

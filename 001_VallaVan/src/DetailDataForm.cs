@@ -17,10 +17,9 @@ namespace VallaVan
 
         public virtual void SaveData()
         {
-            // Clears the grid even when the save fails, so rows that were not saved drop out of
-            // view.
+            // Clears the grid only when the save worked, so rows that were not saved stay in view.
             string msg = _WHDb.SaveChanges(_WHGrid.GetChangeRows());
-            _WHGrid.ClearGridData();
+            if (msg == "保存成功") _WHGrid.ClearGridData();
             Ms(msg);
         }
     }

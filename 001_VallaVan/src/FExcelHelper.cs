@@ -26,7 +26,7 @@ namespace VallaVan
             //Excel的列数、行数
             ExcelCellAddress start = worksheet.Dimension.Start;
             ExcelCellAddress end = worksheet.Dimension.End;
-            return $"行数：{start.Column.ToString()} 列数：{end.Column.ToString()}";
+            return $"行数：{end.Row.ToString()} 列数：{end.Column.ToString()}";
         }
         public ExcelRow GetLRows(int columns, Dictionary<string, object> dt = null)
         {

@@ -64,10 +64,11 @@ namespace VallaVan
             LogForm ff = new LogForm();
             ff.ShowDialog();
 
-            if (!string.IsNullOrEmpty(ff.port) && !string.IsNullOrEmpty(ff.addr))
+            int port;
+            // A non-numeric port fails like an empty one.
+            if (!string.IsNullOrEmpty(ff.port) && !string.IsNullOrEmpty(ff.addr) && int.TryParse(ff.port, out port))
             {
-                // int.Parse throws on a non-numeric port, because only emptiness is checked first.
-                if (!Client.Connection(ff.addr, int.Parse(ff.port)))
+                if (!Client.Connection(ff.addr, port))
                 {
                     MessageBox.Show("连接失败");
                     this.Close();

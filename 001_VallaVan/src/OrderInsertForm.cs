@@ -314,7 +314,12 @@ namespace VallaVan
                 item["codeid"] = codeid;
             }
             string msg = _WHDb.SaveChanges(changeRows);
-            // These calls run after SaveChanges even when it did not return "success".
+            // A failed save keeps the grid and creates no change record.
+            if (msg != "保存成功")
+            {
+                Ms(msg);
+                return;
+            }
             _WHDb.CheckOrderItem(codeid);
             _WHGrid.ClearGridData();
             _WHDb.QueryData("addordernodes", new Dictionary<string, object> { { "codeid", codeid } });
@@ -346,7 +351,12 @@ namespace VallaVan
             }
             // Grid rows are stamped with codeid and sent for comparison; the differences are then
             // shown in an OrderDataChange window.
-            _WHDb.UpdateOrderNewData(dbrows);
+            string msg = _WHDb.UpdateOrderNewData(dbrows);
+            if (msg != "")
+            {
+                Ms(msg);
+                return;
+            }
             _WHDb.GetCData();
             //显示数据表格
             OrderDataChange table = new OrderDataChange(this.ParentForm);
@@ -443,8 +453,8 @@ namespace VallaVan
             }
 
             var extention = System.IO.Path.GetExtension(ofd.FileName);
-            // The comparison is case-sensitive, so ".XLSX" is rejected as well as ".xls".
-            if (extention != ".xlsx")
+            // The comparison ignores case, so ".XLSX" is accepted and ".xls" rejected.
+            if (extention.ToLower() != ".xlsx")
             {
                 Ms("当前文件为低版本excel文件(*.xls); 将文件保存为高版本文件(*.xlsx)");
                 return null;

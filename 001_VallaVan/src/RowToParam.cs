@@ -112,8 +112,8 @@ namespace VallaVan
 
             foreach (KeyValuePair<string, object> item in row)
             {
-                // GetProperty returns null for a key that is not a property of the view model; the
-                // attribute lookup then throws.
+                // A key that is not a property of the view model is skipped.
+                if (ty.GetProperty(item.Key) == null) continue;
                 Attribute[] attrs = Attribute.GetCustomAttributes(ty.GetProperty(item.Key));
 
                 if (attrs.Length!=0)
@@ -265,9 +265,9 @@ namespace VallaVan
                 }
             });
 
-            // A row holding only key or unique columns has nothing to set, so it is dropped as
-            // well.
-            if (isrnull||param.GetData().Colunms.Count==0)
+            // A row holding only key or unique columns has nothing to set, and a row without its
+            // key would update every row, so both are dropped as well.
+            if (isrnull||param.GetData().Colunms.Count==0||param.GetData().Where.Count==0)
             {
                 return null;
             }
@@ -282,6 +282,8 @@ namespace VallaVan
             param.GetData().From = ty.Name;
 
             bool isrnull = false;
+            // A row without its key would delete every row, so it is dropped.
+            bool haskey = false;
 
             ForeachRow(row, ty, (KeyValuePair<string, object> ky, int index, object objval) =>
             {
@@ -294,6 +296,7 @@ namespace VallaVan
 
                 if (index == 1)
                 {
+                    haskey = true;
                     if (val.ToString() == "")
                     {
                         isrnull = true;
@@ -307,7 +310,7 @@ namespace VallaVan
                 }
             });
 
-            if (isrnull)
+            if (isrnull || !haskey)
             {
                 return null;
             }

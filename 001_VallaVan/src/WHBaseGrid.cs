@@ -281,7 +281,8 @@ namespace VallaVan
         {
             // Rows past the loaded count are taken as new ones. This assumes new rows are only
             // appended after the loaded rows and that deletions have not shifted them; each call
-            // appends again, so calling twice duplicates entries.
+            // gathers them anew.
+            this.AddRows.Clear();
             for (int i = LoadRows.Count; i <= this.Grid.Rows.Count; i++)
             {
                 if (this.Grid.Rows[i].IsNewRow)
@@ -320,7 +321,7 @@ namespace VallaVan
             {
                 // Only rows that already have a key need a delete record; new rows without a key
                 // are just removed from the grid.
-                if (item.Cells[onlyval].Value != DBNull.Value)//唯一索引存在
+                if (item.Cells[onlyval].Value != null && item.Cells[onlyval].Value != DBNull.Value)//唯一索引存在
                 {
                     var row = GetRow(item.Index);
                     this.RemoveListRow(this.LoadRows, row[onlyval]);

@@ -44,7 +44,13 @@ namespace InterServer
 
         public void ButtonStartClick(object sender, EventArgs e)
         {
-            _ServerScoke.Start(int.Parse(this.textBoxPort.Text));
+            int port;
+            if (!int.TryParse(this.textBoxPort.Text, out port))
+            {
+                CallMessage("端口错误");
+                return;
+            }
+            _ServerScoke.Start(port);
             serverstop = SocketStatu.ServerAlreadRun;
         }
         public void ButtonStopClick(object sender, EventArgs e)
@@ -82,44 +88,48 @@ namespace InterServer
                 _ServerScoke.CloseClient(sc);
                 return;
             }
-            _databrige.SetServiceClient(sc);
-            switch (mh.MessageId)
+            //所有客户共用一个数据桥和一个数据库连接，一次只处理一条消息
+            lock (_databrige)
             {
-                case (int)MessageFlg.Seach:
-                    _databrige.ExecSeach(buffer);
-                    break;
-                case (int)MessageFlg.SearchProduce:
-                    _databrige.ExecSearchProduce(buffer);
-                    break;
-                case (int)MessageFlg.Update:
-                    _databrige.ExecUpudate(buffer, true);
-                    break;
-                case (int)MessageFlg.Additem:
-                    _databrige.ExecAdditem(buffer);
-                    break;
-                case (int)MessageFlg.Delitem:
-                    _databrige.ExecDelitem(buffer);
-                    break;
-                case (int)MessageFlg.Produce:
-                    _databrige.ExecProduce(buffer);
-                    break;
-                case (int)MessageFlg.Produces:
-                    _databrige.ExecProduces(buffer);
-                    break;
-                case (int)MessageFlg.Changes:
-                    _databrige.SaveChanges(buffer);
-                    break;
-                case (int)MessageFlg.extendmaterial:
-                    _databrige.ExtendMaterial(buffer);
-                    break;
-                case (int)MessageFlg.upbom:
-                    _databrige.UpBom(buffer, mh.Checksum);
-                    break;
-                case (int)MessageFlg.closeflg:
-                    _ServerScoke.CloseClient(sc);
-                    return;
-                default:
-                    break;
+                _databrige.SetServiceClient(sc);
+                switch (mh.MessageId)
+                {
+                    case (int)MessageFlg.Seach:
+                        _databrige.ExecSeach(buffer);
+                        break;
+                    case (int)MessageFlg.SearchProduce:
+                        _databrige.ExecSearchProduce(buffer);
+                        break;
+                    case (int)MessageFlg.Update:
+                        _databrige.ExecUpudate(buffer, true);
+                        break;
+                    case (int)MessageFlg.Additem:
+                        _databrige.ExecAdditem(buffer);
+                        break;
+                    case (int)MessageFlg.Delitem:
+                        _databrige.ExecDelitem(buffer);
+                        break;
+                    case (int)MessageFlg.Produce:
+                        _databrige.ExecProduce(buffer);
+                        break;
+                    case (int)MessageFlg.Produces:
+                        _databrige.ExecProduces(buffer);
+                        break;
+                    case (int)MessageFlg.Changes:
+                        _databrige.SaveChanges(buffer);
+                        break;
+                    case (int)MessageFlg.extendmaterial:
+                        _databrige.ExtendMaterial(buffer);
+                        break;
+                    case (int)MessageFlg.upbom:
+                        _databrige.UpBom(buffer, mh.Checksum);
+                        break;
+                    case (int)MessageFlg.closeflg:
+                        _ServerScoke.CloseClient(sc);
+                        return;
+                    default:
+                        break;
+                }
             }
             sc.ReceiveAsync();
         }

@@ -67,6 +67,8 @@ namespace WSocke2
         {
 
             ProcessReceiveCallBack.Invoke(_client, receivesocket);
+            //连接已断开：不再接收
+            if (receivesocket.BytesTransferred == 0 || receivesocket.SocketError != SocketError.Success) return;
             ReceiveAsync(receivesocket);
         }
         /// <summary>
@@ -104,7 +106,14 @@ namespace WSocke2
         {
 
             byte[] tempb = new byte[8192];
-            _client.Receive(tempb);
+            int received = _client.Receive(tempb);
+            //读满消息头和缓冲区能容下的正文
+            while (received > 0 && (received < 4 || received < Math.Min(8192, 4 + BitConverter.ToInt32(tempb, 0))))
+            {
+                int count = _client.Receive(tempb, received, 8192 - received, SocketFlags.None);
+                if (count == 0) return new byte[0];
+                received += count;
+            }
             //消息头
             byte[] HeadBuffer = new byte[4];
             Array.Copy(tempb, HeadBuffer, 4);
@@ -125,6 +134,7 @@ namespace WSocke2
                 while (bodyLength > 0)
                 {
                     int count = _client.Receive(tempb);
+                    if (count == 0) return new byte[0];
                     Array.Copy(tempb, 0, bufferR, ctarea, count);
                     ctarea += count;
                     bodyLength -= count;

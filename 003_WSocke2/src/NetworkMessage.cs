@@ -32,7 +32,7 @@ namespace WSocke2
         /// <returns></returns>
         public static MessageHeader Deserialize( byte[] data)
         {
-            if (data.Length<12)
+            if (data.Length<14)
             {
                 throw new Exception("消息头不完整" );
             }

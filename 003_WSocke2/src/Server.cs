@@ -45,10 +45,10 @@ namespace WSocke2
                     Accept.MsCallBack = MsCallBack;
                     Accept.ConnectCallBack = ConnCallBack;
                 }
-                MainThread = new Thread(Accept.Start);
-                MainThread.Start();
                 WorkThread = new WThread();
                 WorkThread.Start();
+                MainThread = new Thread(Accept.Start);
+                MainThread.Start();
                 ServerFlg = SocketStatu.ServerAlreadRun;
             }
         }
@@ -56,11 +56,11 @@ namespace WSocke2
         public  void ConnCallBack(Socket socket)
         {
             ServerClient sc = new ServerClient( socket,MsCallBack, ServerClientRecevieWork);
-            ListServerClient.Add(sc);
+            lock (ListServerClient) ListServerClient.Add(sc);
         }
         public  void CloseClient(ServerClient sclient)
         {
-            ListServerClient.Remove(sclient);
+            lock (ListServerClient) ListServerClient.Remove(sclient);
             sclient.CloseClient();
         }
         public void CloseServer()
@@ -76,7 +76,9 @@ namespace WSocke2
 
                 };
             }
-            foreach (var listServerClient in ListServerClient.ToArray())
+            ServerClient[] clients;
+            lock (ListServerClient) clients = ListServerClient.ToArray();
+            foreach (var listServerClient in clients)
             {
                 CloseClient(listServerClient);
             }

@@ -61,7 +61,7 @@ namespace WSocke2
             {
                 return;
             }
-            this.ConnectCallBack.Invoke(acceptsocket.AcceptSocket);
+            if (acceptsocket.SocketError == SocketError.Success) this.ConnectCallBack.Invoke(acceptsocket.AcceptSocket);
             StartAccept(acceptsocket);
         }
         /// <summary>

@@ -75,6 +75,13 @@ namespace WSocke2
             byte[] tempb = new byte[size];
             int received = pending > 0 ? pending : RecevieSocket.BytesTransferred;
             pending = 0;
+            //读满消息头和缓冲区能容下的正文
+            while (received > 0 && RecevieSocket.SocketError == SocketError.Success && (received < headsize || received < Math.Min(size, headsize + BitConverter.ToInt32(buffer, 4))))
+            {
+                SocketError error;
+                int count = _serverclient.Receive(buffer, received, size - received, SocketFlags.None, out error);
+                received = count > 0 ? received + count : 0;
+            }
             //连接已断开：交给回调一个空消息
             if (received == 0 || RecevieSocket.SocketError != SocketError.Success)
             {
@@ -112,7 +119,8 @@ namespace WSocke2
 
                     while (bodylength > 0)
                     {
-                        int count = _serverclient.Receive(tempb);
+                        SocketError error;
+                        int count = _serverclient.Receive(tempb, 0, Math.Min(size, bodylength), SocketFlags.None, out error);
                         if (count <= 0)
                         {
                             CloseClient();

@@ -70,12 +70,11 @@ namespace WHTable
         }
 
         /// <summary>
-        /// Any close sets Cancel, but a close caused by setting DialogResult to OK still ends the
-        /// dialog with the value set in BtnOkClick.
+        /// Any close other than the one BtnOkClick starts with OK sets Cancel.
         /// </summary>
         public void FormClosingClick(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.Cancel;
+            if (DialogResult != DialogResult.OK) DialogResult = DialogResult.Cancel;
         }
 
         public void BtnOkClick(object sender, EventArgs e)
