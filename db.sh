@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts PostgreSQL 15 on 127.0.0.1:5432 when none answers there, as the postgres user,
-# and creates the database (sd, or the name given) from 002_InterServer/sql/schema.sql when it does not exist yet.
+# and creates the database (sd, or the name given) from InterServer/sql/schema.sql when it does not exist yet.
 set -e
 cd "$(dirname "$0")"
 BIN=/usr/lib/postgresql/15/bin
@@ -19,5 +19,5 @@ fi
 
 if [ -z "$($BIN/psql -h 127.0.0.1 -U postgres -Atc "select 1 from pg_database where datname = '$DB'")" ]; then
   $BIN/createdb -h 127.0.0.1 -U postgres "$DB"
-  $BIN/psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U postgres -d "$DB" -f 002_InterServer/sql/schema.sql
+  $BIN/psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U postgres -d "$DB" -f InterServer/sql/schema.sql
 fi
