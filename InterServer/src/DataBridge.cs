@@ -32,14 +32,14 @@ namespace InterServer
             var param = _Conv.CByteParamQuery(buffer);
             var list = _Sql.GetDynamicList(param);
             var listbytes = _Conv.CListDynamicByte(list);
-            _Sclient.SendRBuffe(listbytes);
+            _Sclient.SendRBuffer(listbytes);
         }
 
         public void ExecSearchProduce(byte[] buffer)
         {
             var param = _Conv.CByteParamSp(buffer);
             var list = _Sql.GetDynamicList(param);
-            _Sclient.SendRBuffe(_Conv.CListDynamicByte(list)); 
+            _Sclient.SendRBuffer(_Conv.CListDynamicByte(list)); 
         }
 
         public void ExecUpudate(byte[] buffer, bool delisprocedure = false)
@@ -73,7 +73,7 @@ namespace InterServer
                 }
             }
             byte[] bs = Encoding.UTF8.GetBytes("success");
-            _Sclient.SendRBuffe(bs);
+            _Sclient.SendRBuffer(bs);
         }
 
         public void ExecAdditem(byte[] buffer)
@@ -89,13 +89,13 @@ namespace InterServer
                 }
                 _Sql.commit();
                 msg.Add("success");
-                _Sclient.SendRBuffe(_Conv.CListstringToByte(msg));
+                _Sclient.SendRBuffer(_Conv.CListstringToByte(msg));
             }
             catch (Exception ex)
             {
                 msg.Clear();
                 msg.Add(ex.Message);
-                _Sclient.SendRBuffe(_Conv.CListstringToByte(msg));
+                _Sclient.SendRBuffer(_Conv.CListstringToByte(msg));
                 _Sql.rollback();
             }
         }
@@ -110,7 +110,7 @@ namespace InterServer
         {
             var param = _Conv.CByteParamSp(buffer);
             _Sql.Procedure(param);
-            _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("success"));
+            _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("success"));
         }
 
         public void ExecProduces(byte[] buffer)
@@ -121,7 +121,7 @@ namespace InterServer
                 _Sql.Procedure(param[i]);
             }
             byte[] bs = Encoding.UTF8.GetBytes("success");
-            _Sclient.SendRBuffe(bs);
+            _Sclient.SendRBuffer(bs);
         }
 
         public void ExtendMaterial(byte[] buffer) //扩展数据，物料扩展 单据明细数据库扩展，销售订单状态变更扩展
@@ -152,11 +152,11 @@ namespace InterServer
                         _Sql.Update(listsorderparam[i]);
                     }
                     _Sql.commit();
-                    _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("success"));
+                    _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("success"));
                 }
                 catch (Exception ex)
                 {
-                    _Sclient.SendRBuffe(Encoding.UTF8.GetBytes(ex.Message));
+                    _Sclient.SendRBuffer(Encoding.UTF8.GetBytes(ex.Message));
                     _Sql.rollback();
                 }
             }
@@ -214,7 +214,7 @@ namespace InterServer
                     if(_Sql.GetDynamicList(insert.QParam).Count > 0)
                     {
                         _Sql.rollback();
-                        _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("存在相同bom母键信息增加失败"));
+                        _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("存在相同bom母键信息增加失败"));
                         return;
                     }
                     _Sql.Insert(insert);
@@ -227,7 +227,7 @@ namespace InterServer
                     else
                     {
                         _Sql.rollback();
-                        _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("bom 母键增加失败"));
+                        _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("bom 母键增加失败"));
                         return;
                     }
                 }
@@ -251,12 +251,12 @@ namespace InterServer
                     _Sql.Delete(bomdel);
                 }
                 _Sql.commit();
-                _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("success"));
+                _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("success"));
             }
             catch (Exception ex)
             {
                 _Sql.rollback();
-                _Sclient.SendRBuffe(Encoding.UTF8.GetBytes(ex.Message));
+                _Sclient.SendRBuffer(Encoding.UTF8.GetBytes(ex.Message));
             }
         }
 
@@ -317,11 +317,11 @@ namespace InterServer
                     _Sql.Delete(del[i]);
                 }
                 _Sql.commit();
-                _Sclient.SendRBuffe(Encoding.UTF8.GetBytes("success"));
+                _Sclient.SendRBuffer(Encoding.UTF8.GetBytes("success"));
             }
             catch (Exception ex)
             {
-                _Sclient.SendRBuffe(Encoding.UTF8.GetBytes(ex.Message));
+                _Sclient.SendRBuffer(Encoding.UTF8.GetBytes(ex.Message));
                 _Sql.rollback();
             }
         }

@@ -78,9 +78,9 @@ namespace WSocke2
             }
             ServerClient[] clients;
             lock (ListServerClient) clients = ListServerClient.ToArray();
-            foreach (var listServerClient in clients)
+            foreach (var serverClient in clients)
             {
-                CloseClient(listServerClient);
+                CloseClient(serverClient);
             }
             if (Accept != null)
             {

@@ -35,7 +35,7 @@ namespace WSocke2
             if (acceptsocket == null)
             {
                 acceptsocket = new SocketAsyncEventArgs();
-                acceptsocket.Completed += IO_Commpleted;
+                acceptsocket.Completed += IO_Completed;
             }
             else
             {
@@ -50,7 +50,7 @@ namespace WSocke2
                 ProcessAccept(acceptsocket);
             }
         }
-        public  void IO_Commpleted(object sender, SocketAsyncEventArgs acceptsocket)
+        public  void IO_Completed(object sender, SocketAsyncEventArgs acceptsocket)
         {
             ProcessAccept(acceptsocket);
         }

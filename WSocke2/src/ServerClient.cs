@@ -58,10 +58,6 @@ namespace WSocke2
         {
             ConnStatu = SocketStatu.NonRecevieAsync;
             RecevieAllData();
-            if (ConnStatu == SocketStatu.CloseClietn)
-            {
-            }
-           
         }
         /// <summary>
         /// 接收剩余字段
@@ -71,7 +67,7 @@ namespace WSocke2
 
             int size = 8*1024;
             int headsize = 14;
-            int headlenth = size - headsize;
+            int bodyroom = size - headsize;
             byte[] tempb = new byte[size];
             int received = pending > 0 ? pending : RecevieSocket.BytesTransferred;
             pending = 0;
@@ -99,7 +95,7 @@ namespace WSocke2
                 return;
             }
             byte[] bufferR;
-            if (bodylength <= headlenth)
+            if (bodylength <= bodyroom)
             {
                 bufferR = new byte[bodylength];
                 Array.Copy(tempb, headsize, bufferR, 0, bodylength);
@@ -114,8 +110,8 @@ namespace WSocke2
             {
                 using (var ms = new MemoryStream())
                 {
-                    ms.Write(tempb, headsize, headlenth);
-                    bodylength -= headlenth;
+                    ms.Write(tempb, headsize, bodyroom);
+                    bodylength -= bodyroom;
 
                     while (bodylength > 0)
                     {
@@ -152,7 +148,7 @@ namespace WSocke2
             Array.Copy(data, 0, bf, hb.Length, data.Length);
             SendBuffer(bf);
         }
-        public void SendRBuffe( byte[] buffer)
+        public void SendRBuffer( byte[] buffer)
         {
             byte[] data = new byte[buffer.Length + 4];
             var count = buffer.Length;

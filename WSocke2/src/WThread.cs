@@ -9,14 +9,14 @@ namespace WSocke2
         private   List<Thread> ListWorkThread { get; set; }
         private  ConcurrentQueue<WorkThreadFun> QueueWork { get; set; }
         
-        private bool workfla { get; set; }
+        private bool stopflag { get; set; }
         public WThread(int threadsum = 3)
         {
 
             ListWorkThread = new List<Thread>();
             for (var i = 0; i < threadsum; i++)
                 ListWorkThread.Add(new Thread(Work));
-            workfla = false;
+            stopflag = false;
 
             QueueWork = new ConcurrentQueue<WorkThreadFun>();
         }
@@ -25,7 +25,7 @@ namespace WSocke2
         {
             while (true)
             {
-                if (workfla&& QueueWork.Count==0) return;
+                if (stopflag&& QueueWork.Count==0) return;
                 WorkThreadFun ms;
                 if (QueueWork.TryDequeue(out ms))
                 {
@@ -40,9 +40,9 @@ namespace WSocke2
 
         public  void Start()
         {
-            foreach (var ksWorkThread in ListWorkThread)
+            foreach (var workThread in ListWorkThread)
             {
-                ksWorkThread.Start();
+                workThread.Start();
             }
         }
         public  void AddWork( WorkThreadFun ac)
@@ -54,7 +54,7 @@ namespace WSocke2
 
         public  void Stop()
         {
-            workfla = true;
+            stopflag = true;
             Thread.Sleep(100);
         }
         
