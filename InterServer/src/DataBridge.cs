@@ -42,9 +42,9 @@ namespace InterServer
             _Sclient.SendRBuffer(_Conv.CListDynamicByte(list)); 
         }
 
-        public void ExecUpudate(byte[] buffer, bool delisprocedure = false)
+        public void ExecUpdate(byte[] buffer, bool delisprocedure = false)
         {
-            var dicitem = delisprocedure ==  false? _Conv.CByteDicListDy(buffer, delisprocedure) : _Conv.CByteDicListDy(buffer, delisprocedure);
+            var dicitem = _Conv.CByteDicListDy(buffer, delisprocedure);
             foreach(KeyValuePair<string, List<dynamic>> kv in dicitem)
             {
                 if(kv.Key == "ins")
@@ -130,7 +130,7 @@ namespace InterServer
             foreach(KeyValuePair<ParamInsert,Dictionary<List<ParamInsert>,List<ParamUpdate>>> kv in dic)
             {
                 var porderparam = kv.Key;
-                var listpropertydetailparam = kv.Value.ElementAt(0).Key;
+                var listporderdetailparam = kv.Value.ElementAt(0).Key;
                 var listsorderparam = kv.Value.ElementAt(0).Value;
                 string billcode = GetPorderBillcode();
                 int billid = GetPorderBillid();
@@ -140,11 +140,11 @@ namespace InterServer
                 {
                     _Sql.Tr();
                     _Sql.Insert(porderparam);
-                    for (int i = 0; i < listpropertydetailparam.Count; i++)
+                    for (int i = 0; i < listporderdetailparam.Count; i++)
                     {
-                        listpropertydetailparam[i].Column("billid", billid);
-                        listpropertydetailparam[i].Column("disc", 100);
-                        _Sql.Insert(listpropertydetailparam[i]);
+                        listporderdetailparam[i].Column("billid", billid);
+                        listporderdetailparam[i].Column("disc", 100);
+                        _Sql.Insert(listporderdetailparam[i]);
                     }
                     for (int i = 0; i < listsorderparam.Count; i++)
                     {
@@ -221,8 +221,8 @@ namespace InterServer
                     var list = _Sql.GetDynamicList(insert.QParam);
                     if(list.Count > 0)
                     {
-                        var maxbillid = ((IDictionary<string, object>)list[0])["autoid"];
-                        DetailUpdate(listparam, maxbillid);
+                        var headautoid = ((IDictionary<string, object>)list[0])["autoid"];
+                        DetailUpdate(listparam, headautoid);
                     }
                     else
                     {

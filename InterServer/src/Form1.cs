@@ -8,10 +8,10 @@ namespace InterServer
 {
     public partial class Form1 : Form
     {
-        Server _ServerScoke { get; set; }
+        Server _ServerSocket { get; set; }
         ServiceBase _Sql { get; set; }
-        DataBridge _databrige { get; set; }
-        SocketStatu serverstop { get; set; }
+        DataBridge _databridge { get; set; }
+        SocketStatu serverstatus { get; set; }
 
         public Form1()
         {
@@ -21,18 +21,16 @@ namespace InterServer
 
         public void Init()
         {
-            serverstop  = SocketStatu.ServerNonRun;
+            serverstatus  = SocketStatu.ServerNonRun;
             this.StartPosition=FormStartPosition.CenterScreen;
             this.textBoxPort.Text = "8899";
-            _ServerScoke = new Server(CallMessage, CallWork);
+            _ServerSocket = new Server(CallMessage, CallWork);
             buttonStart.Click += ButtonStartClick;
             buttonStart.Select();
             buttonstop.Click += ButtonStopClick;
             this.FormClosing += FormClosingClick;
-            string connectstring = System.Configuration.ConfigurationManager.ConnectionStrings["sd"].ConnectionString;
-
             _Sql = new ServiceBase("sd");
-            _databrige = new DataBridge(_Sql);
+            _databridge = new DataBridge(_Sql);
             SizeChanged += SizeChangedClick;
         }
         public void SizeChangedClick(object sender,EventArgs e)
@@ -50,18 +48,18 @@ namespace InterServer
                 CallMessage("端口错误");
                 return;
             }
-            _ServerScoke.Start(port);
-            serverstop = SocketStatu.ServerAlreadRun;
+            _ServerSocket.Start(port);
+            serverstatus = SocketStatu.ServerAlreadRun;
         }
         public void ButtonStopClick(object sender, EventArgs e)
         {
-            _ServerScoke.CloseServer();
+            _ServerSocket.CloseServer();
             CallMessage("服务停止！");
-            serverstop = SocketStatu.ServerClose;
+            serverstatus = SocketStatu.ServerClose;
         }
         public void FormClosingClick(object sender ,FormClosingEventArgs e)
         {
-            if (serverstop == SocketStatu.ServerAlreadRun)
+            if (serverstatus == SocketStatu.ServerAlreadRun)
             {
                MessageBox.Show("请先停止服务");
                 e.Cancel = true;
@@ -85,47 +83,47 @@ namespace InterServer
         {
             if (buffer.Length == 0)
             {
-                _ServerScoke.CloseClient(sc);
+                _ServerSocket.CloseClient(sc);
                 return;
             }
             //所有客户共用一个数据桥和一个数据库连接，一次只处理一条消息
-            lock (_databrige)
+            lock (_databridge)
             {
-                _databrige.SetServiceClient(sc);
+                _databridge.SetServiceClient(sc);
                 switch (mh.MessageId)
                 {
                     case (int)MessageFlg.Seach:
-                        _databrige.ExecSeach(buffer);
+                        _databridge.ExecSeach(buffer);
                         break;
                     case (int)MessageFlg.SearchProduce:
-                        _databrige.ExecSearchProduce(buffer);
+                        _databridge.ExecSearchProduce(buffer);
                         break;
                     case (int)MessageFlg.Update:
-                        _databrige.ExecUpudate(buffer, true);
+                        _databridge.ExecUpdate(buffer, true);
                         break;
                     case (int)MessageFlg.Additem:
-                        _databrige.ExecAdditem(buffer);
+                        _databridge.ExecAdditem(buffer);
                         break;
                     case (int)MessageFlg.Delitem:
-                        _databrige.ExecDelitem(buffer);
+                        _databridge.ExecDelitem(buffer);
                         break;
                     case (int)MessageFlg.Produce:
-                        _databrige.ExecProduce(buffer);
+                        _databridge.ExecProduce(buffer);
                         break;
                     case (int)MessageFlg.Produces:
-                        _databrige.ExecProduces(buffer);
+                        _databridge.ExecProduces(buffer);
                         break;
                     case (int)MessageFlg.Changes:
-                        _databrige.SaveChanges(buffer);
+                        _databridge.SaveChanges(buffer);
                         break;
                     case (int)MessageFlg.extendmaterial:
-                        _databrige.ExtendMaterial(buffer);
+                        _databridge.ExtendMaterial(buffer);
                         break;
                     case (int)MessageFlg.upbom:
-                        _databrige.UpBom(buffer, mh.Checksum);
+                        _databridge.UpBom(buffer, mh.Checksum);
                         break;
                     case (int)MessageFlg.closeflg:
-                        _ServerScoke.CloseClient(sc);
+                        _ServerSocket.CloseClient(sc);
                         return;
                     default:
                         break;
