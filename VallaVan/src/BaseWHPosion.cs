@@ -170,10 +170,9 @@ namespace VallaVan
         private int LeftSpacing { get; set; }
         public ControlPropetry(Control control,string text="")
         {
-            // SetLeftUpPoint adds this value to X, not Y, so the default of 2 leaves a 2-pixel gap
-            // before each control; the horizontal offset is added to Y.
-            _VerticalDirectionOffset = 2;//默认偏移
-            _HorizontalDirectionOffset = 0;
+            // The default of 2 leaves a 2-pixel gap before each control.
+            _HorizontalDirectionOffset = 2;//默认偏移
+            _VerticalDirectionOffset = 0;
             _Control = control;
             _Control.Text = text;
 
@@ -204,7 +203,7 @@ namespace VallaVan
         /// <param name="p"></param>
         public void SetLeftUpPoint(Point p)
         {
-            _Control.Location = new Point(p.X+ _VerticalDirectionOffset, p.Y+ _HorizontalDirectionOffset);
+            _Control.Location = new Point(p.X+ _HorizontalDirectionOffset, p.Y+ _VerticalDirectionOffset);
         }
         /// <summary>
         /// 获取这个控件的右上角坐标，

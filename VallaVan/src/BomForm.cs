@@ -90,7 +90,7 @@ namespace VallaVan
             _textbox_spces.ReadOnly = true;
 
             int labelwidth = 55;
-            int offhor = 5;
+            int offver = 5;
 
             int rindex = _CPosion.AddRow();
 
@@ -102,20 +102,20 @@ namespace VallaVan
 
             rindex = _CPosion.AddRow();
 
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_autoid, "自增编号")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_autoid, "自增编号")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_autoid, ""));
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_code, "货品编码")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_code, "货品编码")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_code, ""));
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_name, "货品名称")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_name, "货品名称")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_name, "")).SetWidth(120); ;
 
             rindex = _CPosion.AddRow();
 
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_spces, "货品规格")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_spces, "货品规格")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_spces, ""));
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_vsion, "版本编号")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_vsion, "版本编号")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_vsion, ""));
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_createtime, "录入时间")).SetWidth(labelwidth).SetHorOffset(offhor);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_createtime, "录入时间")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_createtime, "")).SetWidth(120);
 
             rindex = _CPosion.AddRow();

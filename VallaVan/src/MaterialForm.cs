@@ -83,30 +83,30 @@ namespace VallaVan
             
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(_label_grenerate, "按明细生成"));
             // Row 0, column 4 is this label, the item after the four buttons.
-            _CPosion.GetControlPropetry(0,4).SetWidth(65).SetHorOffset(4);
+            _CPosion.GetControlPropetry(0,4).SetWidth(65).SetVerOffset(4);
             
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(_checkbox_grenerate, ""));
-            _CPosion.GetControlPropetry(0,5).SetHorOffset(-2).SetWidth(15);
+            _CPosion.GetControlPropetry(0,5).SetVerOffset(-2).SetWidth(15);
             
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(ButtonSave, "保存更新"));
 
             rowIndex = _CPosion.AddRow();
 			
             _CPosion.AddRowItem(rowIndex,new  ControlPropetry(_label_queryitem, "查询项目"));
-            _CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetVerOffset(4);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_combobox_item_name,""));
             _CPosion.GetControlPropetry(rowIndex,1).SetWidth(90);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_itemname,"查询条件"));
-            _CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetVerOffset(4);
             
        
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_combobox_QueryConditions,""));
             _CPosion.GetControlPropetry(rowIndex,3).SetWidth(90);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_QueryText,"查询数值"));
-            _CPosion.GetControlPropetry(rowIndex,4).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,4).SetWidth(labelWidth).SetVerOffset(4);
             
        
             
@@ -114,28 +114,28 @@ namespace VallaVan
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_isShowGeneraterData,"不显示生成"));
             // Column 6 is the "hide generated" label after the label, combo, label, combo, label
             // and text box.
-            _CPosion.GetControlPropetry(rowIndex,6).SetHorOffset(4).SetWidth(65);
+            _CPosion.GetControlPropetry(rowIndex,6).SetVerOffset(4).SetWidth(65);
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_checkbox_GenraterData,""));
-            _CPosion.GetControlPropetry(rowIndex,7).SetHorOffset(-2).SetWidth(15);
+            _CPosion.GetControlPropetry(rowIndex,7).SetVerOffset(-2).SetWidth(15);
 
             rowIndex = _CPosion.AddRow();
             
             
             _CPosion.AddRowItem(rowIndex,new  ControlPropetry(_label_queryitem1, "查询项目"));
-            _CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetVerOffset(4);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_combobox_item_name1,""));
             _CPosion.GetControlPropetry(rowIndex,1).SetWidth(90);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_itemname1,"查询条件"));
-            _CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetVerOffset(4);
             
        
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_combobox_QueryConditions1,""));
             _CPosion.GetControlPropetry(rowIndex,3).SetWidth(90);
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_QueryText1,"查询数值"));
-            _CPosion.GetControlPropetry(rowIndex,4).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(rowIndex,4).SetWidth(labelWidth).SetVerOffset(4);
             
        
             
@@ -145,7 +145,7 @@ namespace VallaVan
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_Button_Query,"查询"));
             // Column 7 of this row is this button; its wider width fits the long caption.
             _CPosion.AddRowItem(rowIndex,new  ControlPropetry(_Button_GeneratGoodsTrader,"更新最后采购厂商(每天执行一次即可)"));
-            _CPosion.GetControlPropetry(rowIndex,7).SetWidth(220).SetVerOffset(15);
+            _CPosion.GetControlPropetry(rowIndex,7).SetWidth(220).SetHorOffset(15);
             
 
             rowIndex = _CPosion.AddRow();

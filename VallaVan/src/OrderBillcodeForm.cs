@@ -49,18 +49,18 @@ namespace VallaVan
             int labelWidth = 53;
 
             _CPosion.AddRowItem(row, new ControlPropetry(_label_queryitem, "查询项目"));
-            _CPosion.GetControlPropetry(row, 0).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(row, 0).SetWidth(labelWidth).SetVerOffset(4);
             _CPosion.AddRowItem(row, new ControlPropetry(_combobox_item_name, ""));
             _CPosion.GetControlPropetry(row, 1).SetWidth(90);
             _CPosion.AddRowItem(row, new ControlPropetry(_label_itemname, "查询条件"));
-            _CPosion.GetControlPropetry(row, 2).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(row, 2).SetWidth(labelWidth).SetVerOffset(4);
             _CPosion.AddRowItem(row, new ControlPropetry(_combobox_QueryConditions, ""));
             _CPosion.GetControlPropetry(row, 3).SetWidth(90);
             _CPosion.AddRowItem(row, new ControlPropetry(_label_QueryText, "查询数值"));
-            _CPosion.GetControlPropetry(row, 4).SetWidth(labelWidth).SetHorOffset(4);
+            _CPosion.GetControlPropetry(row, 4).SetWidth(labelWidth).SetVerOffset(4);
             _CPosion.AddRowItem(row, new ControlPropetry(_textbox_Query_val, ""));
             _CPosion.AddRowItem(row, new ControlPropetry(_Button_Query, "查询"));
-            _CPosion.GetControlPropetry(row, 5).SetHorOffset(1);
+            _CPosion.GetControlPropetry(row, 5).SetVerOffset(1);
 
             //-----------------------
             row = _CPosion.AddRow();//表格

@@ -34,15 +34,15 @@ namespace VallaVan
         	int rowIndex = 0;
         	rowIndex = _CPosion.AddRow();
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_btime,"开始时间"));
-        	_CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetHorOffset(4);
+        	_CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetVerOffset(4);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datatimepicker_btime,""));
         	_CPosion.GetControlPropetry(rowIndex,1).SetWidth(110);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_etime,"截至时间"));
-        	_CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetHorOffset(4);
+        	_CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetVerOffset(4);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datatimepicker_etime,""));
         	_CPosion.GetControlPropetry(rowIndex,3).SetWidth(110);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_BtnSearch,"查询数据"));
-        	_CPosion.GetControlPropetry(rowIndex,4).SetHorOffset(-1);
+        	_CPosion.GetControlPropetry(rowIndex,4).SetVerOffset(-1);
        	
         	// The grid sits in row 1, the row FormSizeChanged resizes by index.
         	rowIndex = _CPosion.AddRow();

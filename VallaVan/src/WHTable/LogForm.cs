@@ -40,7 +40,7 @@ namespace WHTable
 
             // Column 0 is the label and column 1 the text box, matching the order of the
             // AddRowItem calls above.
-            _ConPos.GetControlPropetry(rindex, 0).SetWidth(75).SetHorOffset(3);
+            _ConPos.GetControlPropetry(rindex, 0).SetWidth(75).SetVerOffset(3);
             _ConPos.GetControlPropetry(rindex, 1).SetWidth(90);
 
             rindex = _ConPos.AddRow();
@@ -48,7 +48,7 @@ namespace WHTable
             _ConPos.AddRowItem(rindex, new VallaVan.ControlPropetry(labelport, "服务器端口:"));
             _ConPos.AddRowItem(rindex, new VallaVan.ControlPropetry(textport, "8899"));
 
-            _ConPos.GetControlPropetry(rindex, 0).SetWidth(75).SetHorOffset(3);
+            _ConPos.GetControlPropetry(rindex, 0).SetWidth(75).SetVerOffset(3);
             _ConPos.GetControlPropetry(rindex, 1).SetWidth(90);
 
 
