@@ -46,7 +46,7 @@ namespace Tests
             Load(bd);
             var tree = Harness.Field<TreeView>(bd.table, "treeview");
             Assert.Equal(2, tree.Nodes[0].Nodes.Count);
-            Assert.Equal("big", Harness.Field<TextBox>(bd.table, "_textbox_spces").Text);
+            Assert.Equal("big", Harness.Field<TextBox>(bd.table, "_textbox_specs").Text);
             Assert.Equal(new object[] { "M1", "S1" }, bd.table._WHGrid.GetRows().Select(r => r["code"]).OrderBy(x => x));
 
             var part = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith("S1"));

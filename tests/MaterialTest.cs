@@ -33,10 +33,10 @@ namespace Tests
         {
             var (c, m, _) = Open();
             Harness.Field<TextBox>(m.Table, "_textbox_Query_val").Text = "SO-1";
-            Harness.Field<CheckBox>(m.Table, "_checkbox_GenraterData").Checked = true;
+            Harness.Field<CheckBox>(m.Table, "_checkbox_GeneratedData").Checked = true;
             m.Table.QueryLoadData();
             Assert.Equal(new object[] { 4m, 6m }, m.Table._WHGrid.GetRows().Select(r => r["orderqty"]).OrderBy(q => q));
-            Harness.Field<CheckBox>(m.Table, "_checkbox_GenraterData").Checked = false;
+            Harness.Field<CheckBox>(m.Table, "_checkbox_GeneratedData").Checked = false;
             m.Table.QueryLoadData();
             var generated = m.Table._WHGrid.Grid.Rows.Cast<DataGridViewRow>().Single(r => "M2".Equals(r.Cells["code"].Value));
             Assert.Equal(Color.LightBlue, generated.DefaultCellStyle.BackColor);

@@ -81,12 +81,12 @@ namespace Tests
             var db = new DataHelp(null, new wh_order(), new v_wh_order());
 
             Write("2");
-            var rows = db.GetExeclOrderDatad(path, 8);
+            var rows = db.GetExcelOrderData(path, 8);
             Assert.Equal(new object[] { "5", 0 }, rows.Select(r => r["childper"]));
             Assert.Equal("D1", rows[0]["componentno"]);
 
             Write("two");
-            Assert.Equal("excel行: 3 数量值异常\n", Assert.Single(db.GetExeclOrderDatad(path, 8))["error"]);
+            Assert.Equal("excel行: 3 数量值异常\n", Assert.Single(db.GetExcelOrderData(path, 8))["error"]);
             using (var p = new ExcelPackage(new FileInfo(path)))
             {
                 Assert.Equal(OfficeOpenXml.Style.ExcelFillStyle.Solid, p.Workbook.Worksheets[1].Cells[3, 1].Style.Fill.PatternType);
@@ -98,7 +98,7 @@ namespace Tests
                 p.Workbook.Worksheets.Add("empty");
                 p.Save();
             }
-            Harness.ClosingDialogs(() => Assert.Null(db.GetExeclOrderDatad(path, 8)));
+            Harness.ClosingDialogs(() => Assert.Null(db.GetExcelOrderData(path, 8)));
         }
 
         [Fact]

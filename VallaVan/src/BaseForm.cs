@@ -71,10 +71,10 @@ namespace VallaVan
             
         }
         //设置 查询下拉列表
-        public void SetQueryCombobox(Dictionary<string, string> cloumns, int comboboxindex)
+        public void SetQueryCombobox(Dictionary<string, string> columns, int comboboxindex)
         {
             var r = new List<string>();
-            foreach (var c in cloumns)
+            foreach (var c in columns)
             {
                 _lcs[comboboxindex].Items.Add(c.Value);
                 r.Add(c.Key);

@@ -29,7 +29,7 @@ namespace VallaVan
             var g = new WHBaseGrid();
          
             g.SetColumns(columns);
-            g.SetColumsHide(hidecolumns);
+            g.SetColumnsHide(hidecolumns);
             g.SetColumnsDisableEdit(new List<string>() { "code", "name", "specs" });
             table = new BomForm(f,db, dbchild, g);
 

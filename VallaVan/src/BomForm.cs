@@ -44,8 +44,8 @@ namespace VallaVan
         private Label _label_name = new Label();
         private TextBox _textbox_name = new TextBox();
 
-        private Label _label_spces = new Label();
-        private TextBox _textbox_spces = new TextBox();
+        private Label _label_specs = new Label();
+        private TextBox _textbox_specs = new TextBox();
 
         private Label _label_vsion = new Label();
         private TextBox _textbox_vsion = new TextBox();
@@ -87,7 +87,7 @@ namespace VallaVan
             _textbox_createtime.ReadOnly = true;
             _textbox_goodsid.ReadOnly = true;
             _textbox_name.ReadOnly = true;
-            _textbox_spces.ReadOnly = true;
+            _textbox_specs.ReadOnly = true;
 
             int labelwidth = 55;
             int offver = 5;
@@ -107,12 +107,12 @@ namespace VallaVan
             _CPosion.AddRowItem(rindex, new ControlPropetry(_label_code, "货品编码")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_code, ""));
             _CPosion.AddRowItem(rindex, new ControlPropetry(_label_name, "货品名称")).SetWidth(labelwidth).SetVerOffset(offver);
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_name, "")).SetWidth(120); ;
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_name, "")).SetWidth(120);
 
             rindex = _CPosion.AddRow();
 
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_spces, "货品规格")).SetWidth(labelwidth).SetVerOffset(offver);
-            _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_spces, ""));
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_label_specs, "货品规格")).SetWidth(labelwidth).SetVerOffset(offver);
+            _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_specs, ""));
             _CPosion.AddRowItem(rindex, new ControlPropetry(_label_vsion, "版本编号")).SetWidth(labelwidth).SetVerOffset(offver);
             _CPosion.AddRowItem(rindex, new ControlPropetry(_textbox_vsion, ""));
             _CPosion.AddRowItem(rindex, new ControlPropetry(_label_createtime, "录入时间")).SetWidth(labelwidth).SetVerOffset(offver);
@@ -162,11 +162,11 @@ namespace VallaVan
             //删除bom
             _but_delete.Click += new EventHandler(DelbomClick);
             //保存详情变更
-            _but_save.Click += new EventHandler(SavbomClick);
+            _but_save.Click += new EventHandler(SavebomClick);
 
             _but_search.Click += new EventHandler((sender, e) =>
             {
-                QueryForm["bom"].SetCallBack(SeabomCallBack);
+                QueryForm["bom"].SetCallBack(SearchbomCallBack);
                 QueryForm["bom"].ShowHideForm();
             });           
 
@@ -218,7 +218,7 @@ namespace VallaVan
             _whhead.AddHead("goodsid", _textbox_goodsid);
             _whhead.AddHead("code", _textbox_code);
             _whhead.AddHead("name", _textbox_name);
-            _whhead.AddHead("specs", _textbox_spces);
+            _whhead.AddHead("specs", _textbox_specs);
             _whhead.AddHead("vsion", _textbox_vsion);
 
         }
@@ -250,7 +250,7 @@ namespace VallaVan
             }
         }
 
-        public void SavbomClick(object sender, EventArgs e)
+        public void SavebomClick(object sender, EventArgs e)
         {
             Dictionary<string, object> head = _whhead.GetHeadRow();
 
@@ -315,7 +315,7 @@ namespace VallaVan
             AddbomClick(null, null);
         }
 
-        public void SeabomCallBack(Dictionary<string, object> row)
+        public void SearchbomCallBack(Dictionary<string, object> row)
         {
             _whhead.LoadHeadVal(row);
 

@@ -99,12 +99,12 @@ namespace VallaVan
             // for the server to read the body.
             var rows = _RowtoParam.GetSave(changeRows,false);
 
-            var datebyte = _Cov.CDicListDyByte(rows, false);
+            var databyte = _Cov.CDicListDyByte(rows, false);
 
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Changes.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
 
             var result = _Client.RecevieData();
             var str=Encoding.UTF8.GetString(result);
@@ -129,7 +129,7 @@ namespace VallaVan
         /// Reads an order spreadsheet; errors come back as a single row holding an "error" key
         /// rather than as an exception, and a sheet the reader cannot read gives null.
         /// </summary>
-        public List<Dictionary<string, object>> GetExeclOrderDatad(string filepath,int columnscount=0)
+        public List<Dictionary<string, object>> GetExcelOrderData(string filepath,int columnscount=0)
         {
             List<Dictionary<string, object>> result;
             try
@@ -162,11 +162,11 @@ namespace VallaVan
         {
             ParamSp paramSp = new ParamSp();
             paramSp.Name("checkorderitem").Parameter("codeid",codeid);
-            var datebyte= _Cov.CParamSpByte(paramSp);
+            var databyte= _Cov.CParamSpByte(paramSp);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             // The reply is read and discarded only to keep the socket's request/reply sequence
             // aligned.
             _Client.RecevieData();
@@ -222,8 +222,8 @@ namespace VallaVan
             {
                 return "数据为空无法比对";
             }
-            ParamDelete depending = new ParamDelete().From("wh_now_order");
-            var dbyte = _Cov.CParamDeleteByte(depending);
+            ParamDelete paramDelete = new ParamDelete().From("wh_now_order");
+            var dbyte = _Cov.CParamDeleteByte(paramDelete);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
@@ -253,10 +253,10 @@ namespace VallaVan
             ParamSp paramSp = new ParamSp();
             // Every row should share one codeid, since only the first row's value is sent.
             paramSp.Name("whorderupdate").Parameter("codeid", rows[0]["codeid"]);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "success";
         }
@@ -271,8 +271,8 @@ namespace VallaVan
             {
                 return "数据为空无法比对";
             }
-            ParamDelete depending = new ParamDelete().From("wh_now_order");
-            var dbyte = _Cov.CParamDeleteByte(depending);
+            ParamDelete paramDelete = new ParamDelete().From("wh_now_order");
+            var dbyte = _Cov.CParamDeleteByte(paramDelete);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
@@ -298,10 +298,10 @@ namespace VallaVan
             //每次提交进行更新
             ParamSp paramSp = new ParamSp();
             paramSp.Name("whorderupdatev1").Parameter("codeid", rows[0]["codeid"]);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "";
         }
@@ -327,10 +327,10 @@ namespace VallaVan
             MessageHeader header = new MessageHeader();
             ParamSp paramSp = new ParamSp();
             paramSp.Name("whorderupdatesave").Parameter("codeid", codeid);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "";
         }
@@ -340,8 +340,8 @@ namespace VallaVan
         /// </summary>
         public string GenerateMaterial(List<Dictionary<string, object>> rows,bool merge)
         {
-            ParamDelete godepend = new ParamDelete().From("wh_now_material");
-            var gbyte = _Cov.CParamDeleteByte(godepend);
+            ParamDelete paramDelete = new ParamDelete().From("wh_now_material");
+            var gbyte = _Cov.CParamDeleteByte(paramDelete);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = gbyte.Length;
@@ -370,10 +370,10 @@ namespace VallaVan
             ParamSp paramSp = new ParamSp();
             // The procedure takes an integer flag, so the bool is converted to 1 or 0 here.
             paramSp.Name("extendmaterial").Parameter("merge", merge==false?0:1);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "生成成功";
         }
@@ -385,11 +385,11 @@ namespace VallaVan
         public string DelBom(Dictionary<string,object> row)
         {
             ParamSp paramSp = new ParamSp().Name("delbom").Parameter("autoid", row["autoid"]);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "success";
         }
@@ -401,8 +401,8 @@ namespace VallaVan
         public string AddBom(List<Dictionary<string, object>> rows)
         {
             RowToParam row = new RowToParam(new bom_now(), new bom_now());
-            ParamDelete depending = new ParamDelete().From("bom_now");
-            var dbyte = _Cov.CParamDeleteByte(depending);
+            ParamDelete paramDelete = new ParamDelete().From("bom_now");
+            var dbyte = _Cov.CParamDeleteByte(paramDelete);
             MessageHeader header = new MessageHeader();
             header.MessageId = MessageFlg.Delitem.GetHashCode();
             header.BodyLength = dbyte.Length;
@@ -425,10 +425,10 @@ namespace VallaVan
 
             //生成成品表
             ParamSp paramSp = new ParamSp().Name("generatebom").Parameter("id",1);
-            var datebyte = _Cov.CParamSpByte(paramSp);
+            var databyte = _Cov.CParamSpByte(paramSp);
             header.MessageId = MessageFlg.Produce.GetHashCode();
-            header.BodyLength = datebyte.Length;
-            _Client.SendBuffer(header, datebyte);
+            header.BodyLength = databyte.Length;
+            _Client.SendBuffer(header, databyte);
             _Client.RecevieData();
             return "success";
 

@@ -24,9 +24,8 @@ namespace VallaVan
             // sheet.
             ExcelWorksheet worksheet = ExPackage.Workbook.Worksheets[1];
             //Excel的列数、行数
-            ExcelCellAddress start = worksheet.Dimension.Start;
             ExcelCellAddress end = worksheet.Dimension.End;
-            return $"行数：{end.Row.ToString()} 列数：{end.Column.ToString()}";
+            return $"行数：{end.Row} 列数：{end.Column}";
         }
         public ExcelRow GetLRows(int columns, Dictionary<string, object> dt = null)
         {

@@ -2,7 +2,6 @@ using DataSql;
 using WSocke2;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DataHelp_DB = VallaVan.DataHelp;
 namespace VallaVan
 {
     /// <summary>
@@ -62,7 +61,7 @@ namespace VallaVan
             var db = new DataHelp(client, new wh_material());
             var g = new WHBaseGrid();
             g.SetColumns(columns);
-             g.SetColumsHide(columnshide);
+             g.SetColumnsHide(columnshide);
             Table = new MaterialForm(f, db, g);
             Table.Text = text;
             // The same query field list feeds both search comboboxes, at positions 0 and 1.

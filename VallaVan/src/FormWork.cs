@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using WSocke2;
 using DataSql;
 using WHTable;
-using DataHelp_DB = VallaVan.DataHelp;
 
 namespace VallaVan
 {

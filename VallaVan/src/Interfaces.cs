@@ -24,7 +24,7 @@ namespace VallaVan
         /// <summary>
         /// columnscount of 0 is the default passed when the caller gives no column count.
         /// </summary>
-        List<Dictionary<string, object>> GetExeclOrderDatad(string filepath, int columnscount = 0);
+        List<Dictionary<string, object>> GetExcelOrderData(string filepath, int columnscount = 0);
         string UpdateOrder(List<Dictionary<string, object>> rows);
         string UpdateOrderNewData(List<Dictionary<string, object>> rows);
         List<Dictionary<string, object>> GetCData();
@@ -73,7 +73,7 @@ namespace VallaVan
         void SetRow(Dictionary<string, object> row, int indexrow = -1);
         void ClearGridData();
         void SetColumns(Dictionary<string, string> Col);
-        void SetColumsHide(List<string> ls);
+        void SetColumnsHide(List<string> ls);
         void SetColumnsWidth(Dictionary<string, int> Col);
         List<Dictionary<string, object>> GetRows();
         Dictionary<string, object> GetRow(int index);

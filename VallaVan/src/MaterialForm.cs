@@ -16,8 +16,8 @@ namespace VallaVan
 		private Button ButtonGenerateMaterial = new Button();
 		private Button ButtonSave = new Button();
 		
-		private Label _label_grenerate = new Label();
-		private CheckBox _checkbox_grenerate = new CheckBox();
+		private Label _label_generate = new Label();
+		private CheckBox _checkbox_generate = new CheckBox();
 		
 		private Button _Button_Refresh = new Button();
 		
@@ -36,10 +36,10 @@ namespace VallaVan
 		private Label _label_QueryText1 = new Label();
 		private TextBox _textbox_Query_val1 = new TextBox();
 		
-		private Label _label_isShowGeneraterData = new Label();
-		private CheckBox _checkbox_GenraterData = new CheckBox();
+		private Label _label_isShowGeneratedData = new Label();
+		private CheckBox _checkbox_GeneratedData = new CheckBox();
 		private Button _Button_Query = new Button();
-		private Button _Button_GeneratGoodsTrader = new Button();
+		private Button _Button_GenerateGoodsTrader = new Button();
 		
         /// <summary>
         /// Material line management with two query conditions, an option to hide generated lines,
@@ -73,19 +73,18 @@ namespace VallaVan
         	_combobox_QueryConditions1.DropDownStyle = ComboBoxStyle.DropDownList;
         	
         	
-            int rowIndex  = 0;
-            rowIndex = _CPosion.AddRow();
+            int rowIndex = _CPosion.AddRow();
 
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(ButtonSelect, "全选/取消"));
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(ButtonDel, "删除"));
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(_Button_Refresh, "刷新数据"));
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(ButtonGenerateMaterial, "生成采购订单"));
             
-            _CPosion.AddRowItem(rowIndex, new ControlPropetry(_label_grenerate, "按明细生成"));
+            _CPosion.AddRowItem(rowIndex, new ControlPropetry(_label_generate, "按明细生成"));
             // Row 0, column 4 is this label, the item after the four buttons.
             _CPosion.GetControlPropetry(0,4).SetWidth(65).SetVerOffset(4);
             
-            _CPosion.AddRowItem(rowIndex, new ControlPropetry(_checkbox_grenerate, ""));
+            _CPosion.AddRowItem(rowIndex, new ControlPropetry(_checkbox_generate, ""));
             _CPosion.GetControlPropetry(0,5).SetVerOffset(-2).SetWidth(15);
             
             _CPosion.AddRowItem(rowIndex, new ControlPropetry(ButtonSave, "保存更新"));
@@ -111,11 +110,11 @@ namespace VallaVan
        
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_textbox_Query_val,""));
-            _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_isShowGeneraterData,"不显示生成"));
+            _CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_isShowGeneratedData,"不显示生成"));
             // Column 6 is the "hide generated" label after the label, combo, label, combo, label
             // and text box.
             _CPosion.GetControlPropetry(rowIndex,6).SetVerOffset(4).SetWidth(65);
-            _CPosion.AddRowItem(rowIndex,new ControlPropetry(_checkbox_GenraterData,""));
+            _CPosion.AddRowItem(rowIndex,new ControlPropetry(_checkbox_GeneratedData,""));
             _CPosion.GetControlPropetry(rowIndex,7).SetVerOffset(-2).SetWidth(15);
 
             rowIndex = _CPosion.AddRow();
@@ -144,7 +143,7 @@ namespace VallaVan
             
             _CPosion.AddRowItem(rowIndex,new ControlPropetry(_Button_Query,"查询"));
             // Column 7 of this row is this button; its wider width fits the long caption.
-            _CPosion.AddRowItem(rowIndex,new  ControlPropetry(_Button_GeneratGoodsTrader,"更新最后采购厂商(每天执行一次即可)"));
+            _CPosion.AddRowItem(rowIndex,new  ControlPropetry(_Button_GenerateGoodsTrader,"更新最后采购厂商(每天执行一次即可)"));
             _CPosion.GetControlPropetry(rowIndex,7).SetWidth(220).SetHorOffset(15);
             
 
@@ -179,7 +178,7 @@ namespace VallaVan
                 _WHGrid.ActionDelRows();
             });
 
-            ButtonSave.Click += new EventHandler( (object sneder,EventArgs e)=>{
+            ButtonSave.Click += new EventHandler( (object sender,EventArgs e)=>{
                 SaveData();
             }) ;
             
@@ -189,7 +188,7 @@ namespace VallaVan
             	QueryLoadData();
             });
             
-            _Button_GeneratGoodsTrader.Click += new EventHandler(GenerateGoodsTrader);
+            _Button_GenerateGoodsTrader.Click += new EventHandler(GenerateGoodsTrader);
             _Button_Refresh.Click += new EventHandler(RefreshDataClick );
         }
 
@@ -228,7 +227,7 @@ namespace VallaVan
             	return;
             }
             // The checkbox is passed negated: ticking "按明细生成" sends false.
-            string str = _WHDb.GenerateMaterial(SelectRows, !_checkbox_grenerate.Checked);
+            string str = _WHDb.GenerateMaterial(SelectRows, !_checkbox_generate.Checked);
             // Shows whatever message GenerateMaterial returns.
             Ms(str);
         }
@@ -291,7 +290,7 @@ namespace VallaVan
             
             // The hide filter is added only when at least one value condition is present, so with
             // both values empty the list is empty and the checkbox has no effect.
-            if(_checkbox_GenraterData.Checked && _querydata.Count>0)
+            if(_checkbox_GeneratedData.Checked && _querydata.Count>0)
             {
            		_querydata.Add(_tempquerydata2); 
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DataSql;
 using WSocke2;
-using DataHelp_DB = VallaVan.DataHelp;
 
 namespace VallaVan
 {
@@ -23,7 +22,7 @@ namespace VallaVan
             var maingrid = new WHBaseGrid();
             maingrid.SetColumns(column);
             // autoid is kept as a hidden column so rows keep their id for saving.
-            maingrid.SetColumsHide(new List<string> { "autoid" });
+            maingrid.SetColumnsHide(new List<string> { "autoid" });
             InterFaceDataHelp maindb = new DataHelp(client, new wh_ordercode());
             Table = new OrderBillcodeForm(parentf, maindb, maingrid);
             Table.Text = formname;

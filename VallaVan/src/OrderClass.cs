@@ -1,4 +1,3 @@
-using DataHelp_DB = VallaVan.DataHelp;
 using DataSql;
 using WSocke2;
 using System.Collections.Generic;
@@ -27,7 +26,7 @@ namespace VallaVan
             var g = new WHBaseGrid();     
          
             g.SetColumns(columns);
-            g.SetColumsHide(columnshide);
+            g.SetColumnsHide(columnshide);
             Table = new OrderInsertForm(f,db,g);
 
             Table.Text = text;
@@ -81,7 +80,7 @@ namespace VallaVan
             var g = new WHBaseGrid();     
          
             g.SetColumns(columns);
-            g.SetColumsHide(columnshide);
+            g.SetColumnsHide(columnshide);
             // A null data helper is passed, so anything in the form that queries the database
             // cannot work here.
             Table = new OrderDataChangeForm(p,null, g);

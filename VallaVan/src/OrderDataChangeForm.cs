@@ -6,7 +6,7 @@ namespace VallaVan
     public class OrderDataChangeForm : DetailDataForm
     {
         public EventHandler ActionSave { get; set; }
-        private Button BtnQuie = new Button(); 
+        private Button BtnQuit = new Button(); 
         public Button BtnSave = new Button(); 
         /// <summary>
         /// Fixed 800x600 detail window whose first row holds the buttons and second row the grid.
@@ -15,7 +15,7 @@ namespace VallaVan
         {
 
             int rowsindex = _CPosion.AddRow();
-            _CPosion.AddRowItem(rowsindex, new ControlPropetry(BtnQuie, "取消"));
+            _CPosion.AddRowItem(rowsindex, new ControlPropetry(BtnQuit, "取消"));
             _CPosion.AddRowItem(rowsindex, new ControlPropetry(BtnSave, "保存"));
 
             rowsindex = _CPosion.AddRow();
@@ -41,7 +41,7 @@ namespace VallaVan
         public void ButtonClick()
         {
             // Cancel only hides the form so it can be reopened with its state intact.
-            BtnQuie.Click += (object o, EventArgs e) => { Hide(); };
+            BtnQuit.Click += (object o, EventArgs e) => { Hide(); };
         }
       
         

@@ -259,9 +259,9 @@ namespace VallaVan
             if (filePath == null) return;
 
             _WHGrid.ClearGridData();
-            // The 8 is passed to GetExeclOrderDatad unchanged. A null result means the file could
+            // The 8 is passed to GetExcelOrderData unchanged. A null result means the file could
             // not be read.
-            List<Dictionary<string, object>> rows = _WHDb.GetExeclOrderDatad(filePath, 8);
+            List<Dictionary<string, object>> rows = _WHDb.GetExcelOrderData(filePath, 8);
 
             if (rows == null)
             {
@@ -452,9 +452,9 @@ namespace VallaVan
                 return null;
             }
 
-            var extention = System.IO.Path.GetExtension(ofd.FileName);
+            var extension = System.IO.Path.GetExtension(ofd.FileName);
             // The comparison ignores case, so ".XLSX" is accepted and ".xls" rejected.
-            if (extention.ToLower() != ".xlsx")
+            if (extension.ToLower() != ".xlsx")
             {
                 Ms("当前文件为低版本excel文件(*.xls); 将文件保存为高版本文件(*.xlsx)");
                 return null;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DataHelp_DB = VallaVan.DataHelp;
 using DataSql;
 using WSocke2;
 using VallaVan.Properties;
@@ -21,7 +20,7 @@ namespace VallaVan
             var g = new WHBaseGrid();     
          
             g.SetColumns(columns);
-            g.SetColumsHide(new List<string>() { "autoid", "parentid", "goodsid" });
+            g.SetColumnsHide(new List<string>() { "autoid", "parentid", "goodsid" });
             // Widths in pixels for the visible columns; unspecified ones keep the grid default.
             g.SetColumnsWidth(new Dictionary<string, int>() { { "vsion", 50 }, { "code", 100 }, { "name", 180 } });
             Table= new QueryDataForm(f,db, g, 600, 300);
@@ -43,7 +42,7 @@ namespace VallaVan
             var g = new WHBaseGrid();     
          
            g.SetColumns(column);
-            g.SetColumsHide(new List<string>() { "autoid" });
+            g.SetColumnsHide(new List<string>() { "autoid" });
             Table = new QueryDataForm(f, db, g, 600, 300);
             Table.SetQueryCombobox(new Dictionary<string, string>() { { "billcode", "编码" }  }, 0);
         }
@@ -66,7 +65,7 @@ namespace VallaVan
 
             var g = new WHBaseGrid();
             g.SetColumns(column);
-            g.SetColumsHide(new List<string>() { "autoid"} );
+            g.SetColumnsHide(new List<string>() { "autoid"} );
             Table = new QueryDataForm(f,db, g, 600, 300);
             Table.SetQueryCombobox(new Dictionary<string, string>() { { "billcode", "编码" }, { "ordername", "名称" } }, 0);
         }

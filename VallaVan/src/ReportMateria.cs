@@ -11,10 +11,10 @@ namespace VallaVan
     public  class ReportMateria:DetailDataForm
     {
 		private Label _label_btime = new Label();
-		private  DateTimePicker _datatimepicker_btime = new DateTimePicker();
+		private  DateTimePicker _datetimepicker_btime = new DateTimePicker();
 		
 		private Label _label_etime = new Label();
-		private  DateTimePicker _datatimepicker_etime  = new DateTimePicker();
+		private  DateTimePicker _datetimepicker_etime  = new DateTimePicker();
 		
 		private Button _BtnSearch = new Button();
 		
@@ -31,15 +31,14 @@ namespace VallaVan
         {
         	// Both labels share this width so the two date pickers line up in the same row.
         	int labelWidth = 53;
-        	int rowIndex = 0;
-        	rowIndex = _CPosion.AddRow();
+        	int rowIndex = _CPosion.AddRow();
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_btime,"开始时间"));
         	_CPosion.GetControlPropetry(rowIndex,0).SetWidth(labelWidth).SetVerOffset(4);
-        	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datatimepicker_btime,""));
+        	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datetimepicker_btime,""));
         	_CPosion.GetControlPropetry(rowIndex,1).SetWidth(110);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_label_etime,"截至时间"));
         	_CPosion.GetControlPropetry(rowIndex,2).SetWidth(labelWidth).SetVerOffset(4);
-        	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datatimepicker_etime,""));
+        	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_datetimepicker_etime,""));
         	_CPosion.GetControlPropetry(rowIndex,3).SetWidth(110);
         	_CPosion.AddRowItem(rowIndex,new ControlPropetry(_BtnSearch,"查询数据"));
         	_CPosion.GetControlPropetry(rowIndex,4).SetVerOffset(-1);
@@ -72,8 +71,8 @@ namespace VallaVan
         	Dictionary<string,object> _temp = new Dictionary<string,object>();
         	// Only the date part is sent, so the time of day set in either picker is dropped from
         	// the range.
-        	_temp.Add("btime",_datatimepicker_btime.Value.ToString("yyyy-MM-dd") );
-        	_temp.Add("etime",_datatimepicker_etime.Value.ToString("yyyy-MM-dd") );
+        	_temp.Add("btime",_datetimepicker_btime.Value.ToString("yyyy-MM-dd") );
+        	_temp.Add("etime",_datetimepicker_etime.Value.ToString("yyyy-MM-dd") );
         	
         	List<Dictionary<string,object>> _rows = _WHDb.QueryData("porderstore",_temp);
 			// The grid is cleared before the new rows are set so earlier results never mix with

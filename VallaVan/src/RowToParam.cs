@@ -49,19 +49,19 @@ namespace VallaVan
         /// The keys are expected to be "ins", "upd" or "del"; any other key yields an empty list. A
         /// duplicate key cannot occur because the input is a dictionary.
         /// </summary>
-        public Dictionary<string, List<object>> GetSave(Dictionary<string, List<Dictionary<string,object>>> dld,bool delisprocedur=false)
+        public Dictionary<string, List<object>> GetSave(Dictionary<string, List<Dictionary<string,object>>> dld,bool delisprocedure=false)
         {
             Dictionary<string, List<object>> rd = new Dictionary<string, List<object>>();
 
             foreach (KeyValuePair<string, List<Dictionary<string, object>>> item in dld)
             {
-                rd.Add(item.Key, GetLobject(item.Key,item.Value,delisprocedur));
+                rd.Add(item.Key, GetLobject(item.Key,item.Value,delisprocedure));
             }
 
             return rd;
         }
 
-        public List<object> GetLobject(string flg, List<Dictionary<string,object>> ld,bool delisprocedur)
+        public List<object> GetLobject(string flg, List<Dictionary<string,object>> ld,bool delisprocedure)
         {
             List<object> param = new List<object>();
 
@@ -81,7 +81,7 @@ namespace VallaVan
                 {
                     // On the procedure path every row must carry an "autoid" that parses as an
                     // int, otherwise this throws.
-                    if (delisprocedur)
+                    if (delisprocedure)
                     {
                         o = GetDelete(int.Parse(ld[i]["autoid"].ToString()));
                     }
@@ -114,22 +114,11 @@ namespace VallaVan
             {
                 // A key that is not a property of the view model is skipped.
                 if (ty.GetProperty(item.Key) == null) continue;
-                Attribute[] attrs = Attribute.GetCustomAttributes(ty.GetProperty(item.Key));
-
-                if (attrs.Length!=0)
-                {
-                    string attrname = attrs[0].GetType().Name;
-                                        
-                    if (Attrindex.Keys.Contains(attrname))
-                    {
-
-                    }
-                }
 
                 // Any value of cp other than "like" gives an equality match.
                 if (cp == "like")
                 {
-                    param.AndWhere(item.Key, item.Value, DataSql.Cp.Like);
+                    param.AndWhere(item.Key, item.Value, Cp.Like);
                 }
                 else
                 {
@@ -338,7 +327,7 @@ namespace VallaVan
         /// Input parameters are added in dictionary order; output parameters are added only when
         /// outrow is given.
         /// </summary>
-        public ParamSp GetProducet(string spname, Dictionary<string, object> inrow,Dictionary<string,DataTypes> outrow=null)
+        public ParamSp GetProcedure(string spname, Dictionary<string, object> inrow,Dictionary<string,DataTypes> outrow=null)
         {
             ParamSp param = new ParamSp();
 
@@ -368,13 +357,13 @@ namespace VallaVan
         {
             foreach (KeyValuePair<string, object> item in row)
             {
-                var proper = ty.GetProperty(item.Key);
+                var property = ty.GetProperty(item.Key);
 
-                if (proper != null)
+                if (property != null)
                 {
-                    object val = GetVal(proper.PropertyType.Name, item.Value);
+                    object val = GetVal(property.PropertyType.Name, item.Value);
 
-                    Attribute[] attrs = Attribute.GetCustomAttributes(proper);
+                    Attribute[] attrs = Attribute.GetCustomAttributes(property);
 
                     if (attrs.Length != 0)
                     {

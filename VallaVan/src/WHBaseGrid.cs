@@ -50,7 +50,7 @@ namespace VallaVan
         /// 设置隐藏列
         /// </summary>
         /// <param name="ls"></param>
-        public void SetColumsHide(List<string> ls)
+        public void SetColumnsHide(List<string> ls)
         {
             foreach (var x in ls)
             {
@@ -197,13 +197,7 @@ namespace VallaVan
             LoadRows.Clear();
             foreach (var x in rows)
             {
-                Dictionary<string, object> a = new Dictionary<string, object>();
-                foreach (var kv in x)
-                {
-                    a.Add(kv.Key, kv.Value);
-                }
-                // The copy built above is not what is stored: LoadRows keeps the caller's own
-                // dictionaries.
+                // LoadRows keeps the caller's own dictionaries.
                 LoadRows.Add(x);
             }
         }

@@ -20,7 +20,7 @@ namespace WHTable
         public TextBox textport = new TextBox();
 
         private Button BtnOk = new Button();
-        private Button BtnQe = new Button();
+        private Button BtnQuit = new Button();
 
         public string port { get; set; }
         public string addr { get; set; }
@@ -55,7 +55,7 @@ namespace WHTable
             rindex = _ConPos.AddRow();
 
             _ConPos.AddRowItem(rindex, new VallaVan.ControlPropetry(BtnOk, "登录"));
-            _ConPos.AddRowItem(rindex, new VallaVan.ControlPropetry(BtnQe, "退出"));
+            _ConPos.AddRowItem(rindex, new VallaVan.ControlPropetry(BtnQuit, "退出"));
 
             // Row indexes 0, 1 and 2 follow the order of the AddRow calls; the buttons row starts
             // further right and lower.
@@ -64,7 +64,7 @@ namespace WHTable
             _ConPos.SetControlLocation(2, new Point(30, 70));
 
             BtnOk.Click += new System.EventHandler(BtnOkClick);
-            BtnQe.Click += new System.EventHandler(BtnQeClick);
+            BtnQuit.Click += new System.EventHandler(BtnQuitClick);
             FormClosing += new FormClosingEventHandler(FormClosingClick);
             BtnOk.Select();
         }
@@ -86,7 +86,7 @@ namespace WHTable
             DialogResult = DialogResult.OK;
         }
 
-        public void BtnQeClick(object sender, EventArgs e)
+        public void BtnQuitClick(object sender, EventArgs e)
         {
             DialogResult = DialogResult.Cancel;
         }
